@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ItemGetter : MonoBehaviour {
+
+	void Start () {
+	}
+	
+	void Update () {
+	
+	}
+}
