@@ -258,9 +258,31 @@ namespace UnityEngine
                 return rt;
             }
             g.components.Add(c);
-            if (c is MonoBehaviour mb) behaviours.Add(mb);
+            if (c is MonoBehaviour mb)
+            {
+                behaviours.Add(mb);
+                Serialized(mb);
+            }
             else if (added) c.OnAdd();
             return c;
+        }
+
+        // Unity's serializer leaves no serialized string, array, list or [Serializable] class field null.
+        static void Serialized(MonoBehaviour mb)
+        {
+            for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(mb) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(mb, "");
+                    else if (ft.IsArray) f.SetValue(mb, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(mb, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                }
+            }
         }
 
         internal static Object Clone(Object original, Vector3? pos, Quaternion? rot, Transform parent)
@@ -333,7 +355,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (serializedOnly && (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsNotSerialized
+                    if (serializedOnly && (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) 
                         || typeof(Delegate).IsAssignableFrom(f.FieldType)
                         || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() != typeof(List<>))))
                         continue;

@@ -66,6 +66,7 @@ namespace UnityEngine
         static readonly string[] triggerNames = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" };
         static readonly string[] collisionNames = { "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit" };
         static float[] boxes = new float[0];
+        internal static int refreshes;
         static int serial, version, steps, stamp = -1, stampFrame = -1, stampSteps = -1;
 
         internal static void Add(Collider c) { c.serial = ++serial; colliders.Add(c); version++; }
@@ -88,16 +89,18 @@ namespace UnityEngine
         }
 
         // World shapes are rebuilt at most once per frame and after each step (Unity also syncs transforms at the step).
-        static void Refresh()
+        internal static void Refresh()
         {
             if (stamp == version && stampFrame == Time.frameCount && stampSteps == steps) return;
             stamp = version; stampFrame = Time.frameCount; stampSteps = steps;
+            refreshes++;
             live.Clear();
             foreach (Collider c in colliders)
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
                 c.rb = c.attachedRigidbody;
                 c.Shape();
+                c.shaped = refreshes;
                 live.Add(c);
             }
             if (boxes.Length < live.Count * 6) boxes = new float[live.Count * 12];

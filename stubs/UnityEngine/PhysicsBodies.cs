@@ -91,7 +91,7 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         bool on = true;
-        internal int serial;
+        internal int serial, shaped;
         internal bool box;
         internal float r;
         internal Vector3 p0, p1, mn, mx, pos, scale;
@@ -101,7 +101,15 @@ namespace UnityEngine
         public bool enabled { get { return on; } set { on = value; Physics.Changed(); } }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        public Bounds bounds { get { Shape(); return new Bounds((mn + mx) * 0.5f, mx - mn); } }
+        public Bounds bounds
+        {
+            get
+            {
+                Physics.Refresh();
+                if (shaped != Physics.refreshes) Shape();
+                return new Bounds((mn + mx) * 0.5f, mx - mn);
+            }
+        }
 
         internal abstract void Shape();
 

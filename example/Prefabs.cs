@@ -1,0 +1,96 @@
+// The host's part: the prefabs that the scenes and scripts spawn, built once per world (Host.Reset) under
+// Build.Holder, with blank placeholders for art and sound.
+using MyGame;
+using UnityEngine;
+using static Example.Build;
+
+namespace Example
+{
+    public class Prefabs
+    {
+        static Prefabs current;
+        static Transform owner;
+
+        // The set of prefabs for this world, made on first use after Host.Reset.
+        public static Prefabs Get()
+        {
+            if (current == null || owner == null || owner != Holder)
+            {
+                owner = Holder;
+                current = new Prefabs();
+            }
+            return current;
+        }
+
+        public GameObject[] sounds = new GameObject[40];
+        public GameObject explosionSound1, explosionSound2, explosionSound3, itemSound, damageSound, uiSound1, uiSound2, uiSound3;
+        public GameObject[] megaSound = new GameObject[17];
+        public GameObject[] scorePopup = new GameObject[17];
+        public GameObject explosion, bossExplosion, playerExplosion, laser1;
+        public GameObject[] zakoA = new GameObject[3];
+        public GameObject bossC;
+        public GameObject[] mine = new GameObject[3];
+        public GameObject asteroid, smallSpawner;
+
+        Prefabs()
+        {
+            for (int i = 0; i < sounds.Length; i++) sounds[i] = Sound("Sound" + i);
+            explosionSound1 = ExplosionSound("ExplosionSound1");
+            explosionSound2 = ExplosionSound("ExplosionSound2");
+            explosionSound3 = ExplosionSound("ExplosionSound3");
+            itemSound = Sound("ItemSound");
+            damageSound = Sound("DamageSound");
+            uiSound1 = Sound("UISound1");
+            uiSound2 = Sound("UISound2");
+            uiSound3 = Sound("UISound3");
+            for (int i = 1; i < megaSound.Length; i *= 2) megaSound[i] = Sound("MegaSound" + i);
+            for (int i = 0; i < scorePopup.Length; i++)
+            {
+                GameObject p = Prefab("ScorePopup" + i, 5);
+                p.AddComponent<RectTransform>();
+                p.AddComponent<TMPro.TextMeshPro>();
+                p.AddComponent<ScorePopup>();
+                scorePopup[i] = p;
+            }
+
+            explosion = Prefab("Explosion");
+            Add<EnemyExplosion>(explosion);
+            bossExplosion = Prefab("BossExplosion");
+            var be = Add<BossExplosion>(bossExplosion);
+            be.range = Vector3.one * 3f;
+            playerExplosion = Prefab("PlayerExplosion");
+            Add<EnemyExplosion>(playerExplosion);
+
+            laser1 = Prefab("Laser1", Build.Enemy);
+            Add<MyGame.ParticleLaser>(laser1);
+
+            var colors = new[] { enemyColor.Blue, enemyColor.Red, enemyColor.Green };
+            for (int i = 0; i < 3; i++) zakoA[i] = Zako<ZakoA>("ZakoA_" + colors[i], 30, 100, 3, z => { z.ec = colors[i]; z.gun = z.transform.Find("Gun"); });
+            bossC = Enemy<BossC>("BossC", 3000, 50000, 50, 3f, bossExplosion, b => { b.gun1 = b.transform.Find("Gun"); b.guns = new[] { b.gun1 }; });
+            for (int i = 0; i < 3; i++) mine[i] = Enemy<Mine>("Mine" + i, 20, 50, 1, 0.7f, explosion, m => { m.rb = m.GetComponent<Rigidbody>(); m.tr = m.transform; });
+            asteroid = Enemy<Asteroid>("Asteroid", 50, 50, 2, 1f, explosion, a => a.rb = a.GetComponent<Rigidbody>());
+            smallSpawner = zakoA[0];
+        }
+
+        GameObject Zako<T>(string name, int health, uint score, int items, System.Action<T> setup) where T : Component
+        {
+            return Enemy(name, health, score, items, 0.6f, explosion, setup);
+        }
+
+        // An enemy: rigidbody and sphere collider on the Enemy layer, EnemyHealth with its data, a "Gun" child and
+        // the behaviour T.
+        public GameObject Enemy<T>(string name, int health, uint score, int items, float radius, GameObject explosionPrefab, System.Action<T> setup) where T : Component
+        {
+            GameObject g = Prefab(name, Build.Enemy);
+            g.tag = "Enemy";
+            Body(g, radius);
+            Child(g, "Gun", Vector3.back);
+            var eh = Add<EnemyHealth>(g);
+            eh.data = Data(health, score, items, explosionPrefab);
+            eh.tr = g.transform;
+            T t = Add<T>(g);
+            setup(t);
+            return g;
+        }
+    }
+}
