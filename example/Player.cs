@@ -16,9 +16,17 @@ namespace Example
 
         public static void Build(gCon g, Transform root, Prefabs p)
         {
+            // The project's collision matrix: the player's bullets pass through the ship and each other.
+            Physics.IgnoreLayerCollision(Bullet, Example.Build.Player);
+            Physics.IgnoreLayerCollision(Bullet, Bullet);
+            // The ship waits inactive (the stage shows it), so its Awake reads the difficulty chosen; gCon holds its references.
             GameObject ship = Go("Player", root, Example.Build.Player);
+            ship.SetActive(false);
             ship.tag = "Player";
             Rigidbody rb = Body(ship, 0.4f);
+            g.playerGo = ship;
+            g.playerTr = ship.transform;
+            g.playerCollider = ship.GetComponent<Collider>();
             g.playerMove = Add<PlayerMovement>(ship);
             g.playerMove.rb = rb;
             var ph = Add<PlayerHealth>(ship);
@@ -33,6 +41,7 @@ namespace Example
             bigCol.radius = 1.5f;
             bigCol.isTrigger = true;
             ph.bigCollider = big;
+            g.playerColliderBig = bigCol;
             ph.itemTrigger = Child(ship, "ItemTrigger", Vector3.zero);
             ph.itemTrigger.gameObject.layer = Item;
             var itemCol = Add<SphereCollider>(ph.itemTrigger.gameObject);
@@ -40,11 +49,7 @@ namespace Example
             itemCol.isTrigger = true;
             ph.recoveryParticle = Child(ship, "Recovery", Vector3.zero).gameObject;
             ph.recoveryParticle.SetActive(false);
-
-            GameObject shield = Go("MyShield", root, Example.Build.Player);
-            Body(shield, 0.8f);
-            Add<MyShield>(shield);
-            g.shieldObject = shield;
+            ph.lifeItem = new System.Collections.Generic.List<int> { 0 }; // the main engine; the weapon wheel adds each weapon it gives
 
             GameObject clear = Go("ClearPlayer", root);
             clear.SetActive(false);
@@ -52,15 +57,17 @@ namespace Example
 
             Weapons(g, ship, p);
             Items(g, ph);
+            Pickups.Preload(g);
         }
 
         static void Weapons(gCon g, GameObject ship, Prefabs p)
         {
-            GameObject weapons = Go("Weapons", ship.transform);
+            GameObject weapons = Go("Weapons", ship.transform.parent); // beside the ship: each weapon moves itself to it
             g.weaponsParent = weapons;
+            weapons.SetActive(false); // on and off with the ship (PlayerHealth.OnEnable/OnDisable)
             Transform w = weapons.transform;
 
-            GameObject bullet = BulletPrefab<NormalShotBullet>("NormalShotBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.fireSound = p.sounds[30]; });
+            GameObject bullet = BulletPrefab<NormalShotBullet>("NormalShotBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.fireSound = p.sounds[30]; b.rb.mass = 0.01f; });
             g.normalShot = Add<NormalShot>(Go("NormalShot", w));
             g.normalShot.prefab = bullet;
             g.normalShot.sound = p.sounds[31];
@@ -72,7 +79,7 @@ namespace Example
             }
             Preload(g.bulletPool, bullet, 5);
 
-            GameObject phaserBullet = BulletPrefab<PlayerPhaserBullet>("PhaserBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.hitSound = p.sounds[32]; });
+            GameObject phaserBullet = BulletPrefab<PlayerPhaserBullet>("PhaserBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.hitSound = p.sounds[32]; b.GetComponent<Collider>().isTrigger = true; });
             g.phaser = Add<PlayerPhaser>(Go("Phaser", w));
             g.phaser.player = ship.transform;
             g.phaser.prefab = phaserBullet;
@@ -83,7 +90,7 @@ namespace Example
             for (int i = 0; i < slots.Length; i++) slots[i] = Go("Weapon" + i, w);
             g.weapons = slots;
 
-            GameObject bolt = BulletPrefab<PlayerPlasmaGunBolt>("PlasmaBolt", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.projectile = Child(b.gameObject, "Projectile", Vector3.zero).gameObject; b.retro = Child(b.gameObject, "Retro", Vector3.zero).gameObject; });
+            GameObject bolt = BulletPrefab<PlayerPlasmaGunBolt>("PlasmaBolt", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.projectile = Child(b.gameObject, "Projectile", Vector3.zero).gameObject; b.retro = Child(b.gameObject, "Retro", Vector3.zero).gameObject; b.rb.mass = 0.01f; });
             g.plasmaGun = Add<PlayerPlasmaGun>(slots[PlasmaGun]);
             g.plasmaGun.weaponNumber = PlasmaGun;
             g.plasmaGun.prefab = bolt;
@@ -96,28 +103,27 @@ namespace Example
             g.plasmaGun.twinGuns = new[] { Child(slots[PlasmaGun], "TwinL", new Vector3(-0.5f, 0f, 0f)), Child(slots[PlasmaGun], "TwinR", new Vector3(0.5f, 0f, 0f)) };
             Preload(g.bulletPool, bolt, 5);
 
-            GameObject lightning = Prefab("LightningBolt");
             g.lightningBolt = Add<LightningBoltWeapon>(slots[Lightning]);
-            g.lightningBolt.prefab = lightning;
+            GameObject lightning = g.lightningBolt.prefab = WeaponParts.LightningBolt(g.lightningBolt.power);
             Preload(g.bulletPool, lightning, 2);
 
-            GameObject star = BulletPrefab<ShootingStarBullet>("ShootingStar", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.explosionPrefab = p.explosion; b.colorChanger = Add<ColorChanger>(b.gameObject); });
+            GameObject star = BulletPrefab<ShootingStarBullet>("ShootingStar", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.explosionPrefab = p.explosion; b.colorChanger = Add<ColorChanger>(b.gameObject); b.colorChanger.rend = WeaponParts.Shell(b.gameObject); });
             slots[ShootingStar].AddComponent<AudioSource>();
             g.shootingStar = Add<MyGame.ShootingStar>(slots[ShootingStar]);
             g.shootingStar.prefab = star;
             g.shootingStar.speed = 20f;
             Preload(g.bulletPool, star, 2);
 
-            GameObject missile = BulletPrefab<PlayerMissile>("Missile", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.engineTr = Child(b.gameObject, "Engine", Vector3.back); });
+            GameObject missile = BulletPrefab<PlayerMissile>("Missile", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.engineTr = Child(b.gameObject, "Engine", Vector3.back); b.rb.mass = 0.01f; });
             g.homingMissile = Add<MissileWeapon>(slots[Missiles]);
             g.homingMissile.prefab = missile;
             g.homingMissile.fireSound = p.sounds[37];
             g.homingMissile.spawner = new[] { Child(slots[Missiles], "SpawnerL", new Vector3(-1f, 0f, 0f)), Child(slots[Missiles], "SpawnerR", new Vector3(1f, 0f, 0f)) };
             Preload(g.bulletPool, missile, 4);
 
-            GameObject laser = Prefab("PlayerLaser", Bullet);
-            Add<LineRenderer>(laser);
-            var pl = Add<PlayerLaser>(laser);
+            var pl = WeaponParts.Beam<PlayerLaser>("PlayerLaser");
+            GameObject laser = pl.gameObject;
+            pl.retroMat = new Material(Shader.Find("Retro"));
             pl.layerMask = 1 << Enemy;
             pl.BeamFrames = new Texture[0];
             pl.MaxBeamLength = 50f;
@@ -132,17 +138,21 @@ namespace Example
 
             g.barrier = Add<PlayerBarrier>(slots[Barrier]);
             g.barrier.weaponNumber = Barrier;
-            g.barrier.barrierTr = Child(slots[Barrier], "Barrier", Vector3.zero);
+            g.barrier.barrierTr = Child(ship, "Barrier", Vector3.zero);
+            // The barrier's bubble is MyShield: a kinematic body on the Player layer that stops enemy bullets while shown.
+            Body(g.barrier.barrierTr.gameObject, 1f).isKinematic = true;
+            Add<MyShield>(g.barrier.barrierTr.gameObject);
+            Physics.IgnoreLayerCollision(Example.Build.Player, Example.Build.Player);
             g.barrier.barrierTr.gameObject.SetActive(false);
 
-            GameObject anti = BulletPrefab<MyGame.AntiPhaser>("AntiPhaser", b => { b.tr = b.transform; b.colorChanger = Add<ColorChanger>(b.gameObject); });
+            GameObject anti = BulletPrefab<MyGame.AntiPhaser>("AntiPhaser", b => { b.tr = b.transform; b.healthMax = 50f; b.colorChanger = Add<ColorChanger>(b.gameObject); b.colorChanger.rend = WeaponParts.Shell(b.gameObject); });
             var ap = Add<AntiPhaserWeapon>(slots[AntiPhaser]);
             ap.weaponNumber = AntiPhaser;
             ap.prefab = anti;
             ap.sound = p.sounds[38];
             Preload(g.bulletPool, anti, 2);
 
-            GameObject aimBullet = BulletPrefab<AutoAimBullet>("AutoAimBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.fireSound = p.sounds[39]; });
+            GameObject aimBullet = BulletPrefab<AutoAimBullet>("AutoAimBullet", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.fireSound = p.sounds[39]; b.rb.mass = 0.01f; });
             g.autoAim = Add<MyGame.AutoAim>(slots[AutoAim]);
             g.autoAim.weaponNumber = AutoAim;
             g.autoAim.player = ship.transform;
@@ -150,10 +160,10 @@ namespace Example
             g.autoAim.gun = new[] { Child(slots[AutoAim], "AimL", new Vector3(-0.5f, 0f, 0f)), Child(slots[AutoAim], "AimR", new Vector3(0.5f, 0f, 0f)) };
             Preload(g.bulletPool, aimBullet, 5);
 
-            GameObject ray = Prefab("ChargeRay", Bullet);
-            Add<LineRenderer>(ray);
-            var cr = Add<ChargeShotRay>(ray);
+            var cr = WeaponParts.Beam<ChargeShotRay>("ChargeRay");
+            GameObject ray = cr.gameObject;
             cr.layerMask = 1 << Enemy;
+            cr.sendDamage = true;
             cr.BeamFrames = new Texture[0];
             cr.MaxBeamLength = 50f;
             g.chargeRayPrefab = ray;
@@ -221,8 +231,15 @@ namespace Example
                 tm.enabled = true;
                 tm.SetCollider(0, trigger);
                 tm.inside = ParticleSystemOverlapAction.Callback;
+                // Items drift down the screen (towards -z) at 3, living the 10 s the homing reckons with.
+                par.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+                ParticleSystem.MainModule main = par.main;
+                main.startSpeed = 3f;
+                main.startLifetime = 10f;
                 GameObject mirror = Go("Mirror", par.transform);
                 ParticleSystem par2 = Add<ParticleSystem>(mirror);
+                ParticleSystem.MainModule main2 = par2.main;
+                main2.playOnAwake = false; // only shows the copies ItemParticle sets
                 if (n == 0)
                 {
                     var ip = Add<ItemParticle>(par.gameObject);
@@ -238,6 +255,7 @@ namespace Example
                     ip.num = 26;
                     ip.par = par;
                     ip.par2 = par2;
+                    ip.homing = true;
                 }
             }
         }

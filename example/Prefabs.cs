@@ -31,6 +31,8 @@ namespace Example
         public GameObject bossC;
         public GameObject[] mine = new GameObject[3];
         public GameObject asteroid, smallSpawner;
+        public Enemies enemies;
+        public Bosses bosses;
 
         Prefabs()
         {
@@ -58,18 +60,16 @@ namespace Example
             bossExplosion = Prefab("BossExplosion");
             var be = Add<BossExplosion>(bossExplosion);
             be.range = Vector3.one * 3f;
+            be.rend = Child(bossExplosion, "Mesh", Vector3.zero).gameObject;
+            be.retro = Child(bossExplosion, "Retro", Vector3.zero).gameObject;
             playerExplosion = Prefab("PlayerExplosion");
             Add<EnemyExplosion>(playerExplosion);
-
-            laser1 = Prefab("Laser1", Build.Enemy);
-            Add<MyGame.ParticleLaser>(laser1);
 
             var colors = new[] { enemyColor.Blue, enemyColor.Red, enemyColor.Green };
             for (int i = 0; i < 3; i++) zakoA[i] = Zako<ZakoA>("ZakoA_" + colors[i], 30, 100, 3, z => { z.ec = colors[i]; z.gun = z.transform.Find("Gun"); });
             bossC = Enemy<BossC>("BossC", 3000, 50000, 50, 3f, bossExplosion, b => { b.gun1 = b.transform.Find("Gun"); b.guns = new[] { b.gun1 }; });
-            for (int i = 0; i < 3; i++) mine[i] = Enemy<Mine>("Mine" + i, 20, 50, 1, 0.7f, explosion, m => { m.rb = m.GetComponent<Rigidbody>(); m.tr = m.transform; });
-            asteroid = Enemy<Asteroid>("Asteroid", 50, 50, 2, 1f, explosion, a => a.rb = a.GetComponent<Rigidbody>());
-            smallSpawner = zakoA[0];
+            enemies = new Enemies(this); // the small enemies, mines, asteroid, laser1 and smallSpawner
+            bosses = new Bosses(this); // BossA, BossB, BossD, Evolve1, and the bosses' sequences
         }
 
         GameObject Zako<T>(string name, int health, uint score, int items, System.Action<T> setup) where T : Component
@@ -77,8 +77,8 @@ namespace Example
             return Enemy(name, health, score, items, 0.6f, explosion, setup);
         }
 
-        // An enemy: rigidbody and sphere collider on the Enemy layer, EnemyHealth with its data, a "Gun" child and
-        // the behaviour T.
+        // An enemy: rigidbody and sphere collider on the Enemy layer, EnemyHealth with its data and hit-flash wire, a
+        // "Gun" child and the behaviour T.
         public GameObject Enemy<T>(string name, int health, uint score, int items, float radius, GameObject explosionPrefab, System.Action<T> setup) where T : Component
         {
             GameObject g = Prefab(name, Build.Enemy);
@@ -88,6 +88,9 @@ namespace Example
             var eh = Add<EnemyHealth>(g);
             eh.data = Data(health, score, items, explosionPrefab);
             eh.tr = g.transform;
+            eh.wire = Add<MeshRenderer>(Child(g, "Wire", Vector3.zero).gameObject); // the hit flash: shown, then hidden after 0.1 s
+            Add<DeactiveTimer>(eh.wire.gameObject);
+            eh.wire.gameObject.SetActive(false);
             T t = Add<T>(g);
             setup(t);
             return g;

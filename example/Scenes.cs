@@ -50,12 +50,15 @@ namespace Example
                 difficultyButtons[i] = Add<Button>(b);
                 difficultyButtons[i].onClick.AddListener(() => gCon.inst.NewGame(dif));
                 Add<MyButtonSound>(b);
+                difficultyButtons[i].onClick.AddListener(() => b.SendMessage("OnClick")); // the editor's SendMessage call
             }
             Add<MyButton>(difficultyButtons[0].gameObject);
 
-            var debug = Add<MyDebug>(Go("Debug"));
+            // The debug keys (Pause among them) live on the game controller, kept across scenes.
+            var debug = Add<MyDebug>(Go("Debug", g.transform));
             debug.mainMenu = menu;
             debug.other = Go("Other");
+            Boot.LoadScreen(g);
         }
 
         public static gCon GameController(Prefabs p)
@@ -88,7 +91,6 @@ namespace Example
             Preload(g.effectPool, p.playerExplosion, 1);
             foreach (GameObject e in p.zakoA) Preload(g.enemyPool, e);
             Preload(g.enemyPool, p.bossC, 1);
-            Preload(g.bulletPool, p.laser1, 1);
 
             g.megaSound = p.megaSound;
             g.scorePopup = new RectTransform[p.scorePopup.Length];
@@ -120,10 +122,11 @@ namespace Example
 
             // Cameras.
             GameObject camRoot = Go("CamRoot", tr);
+            // The view's place and tilt are on the root: the stage eases the camera's own rotation back to identity.
+            camRoot.transform.localPosition = new Vector3(0f, 30f, -10f);
+            camRoot.transform.LookAt(Vector3.zero);
             GameObject cam = Go("Main Camera", camRoot.transform);
             cam.tag = "MainCamera";
-            cam.transform.localPosition = new Vector3(0f, 30f, -10f);
-            cam.transform.LookAt(Vector3.zero);
             Add<Camera>(cam);
             g.processLayer = Add<PostProcessLayer>(cam);
             g.processVolume = Add<PostProcessVolume>(cam);
@@ -137,6 +140,8 @@ namespace Example
             Particles(g, tr);
             Canvas(g, tr, p);
             Player.Build(g, tr, p);
+            Enemies.Preload(g, p);
+            Bosses.Preload(g, p);
 
             g.bgm = new AudioSource[6];
             g.bgmVolume = new float[6];
@@ -312,8 +317,9 @@ namespace Example
             area.transform.position = new Vector3(0f, 0f, 15f);
             var box = Add<BoxCollider>(area);
             box.isTrigger = true;
-            box.size = new Vector3(60f, 20f, 80f);
+            box.size = new Vector3(60f, 50f, 80f); // high enough for a DroneA leaving upwards (y 20)
             Add<EnemyDespawner>(area);
+            if (stage == 1) Enemies.Stage1(p);
 
             GameObject boss = Go("BossSpawner");
             boss.SetActive(false);

@@ -139,7 +139,7 @@ namespace AlteDex
                     {
                         hitNum = -2;
                         isHit = true;
-                        hitRb = hit.rigidbody;
+                        hitRb = backHit.rigidbody;
                     }
                 }
 

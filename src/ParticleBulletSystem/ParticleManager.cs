@@ -49,11 +49,24 @@ namespace ParticleBulletSystem
         }
 
         /// <summary>
-        /// Index of the system, or -1 when it is not registered.
+        /// Index of the system. One the scene doesn't list (on a pooled prefab: the enemy laser, a spawner) is added
+        /// on first use with its own buffer and power 1, as ReceiveParticleDamage counts unlisted systems; -1 for null.
         /// </summary>
         public int GetNumber(ParticleSystem par)
         {
-            return System.Array.IndexOf(particle, par);
+            int i = System.Array.IndexOf(particle, par);
+            if (i < 0 && par)
+            {
+                i = particle.Length;
+                System.Array.Resize(ref particle, i + 1);
+                System.Array.Resize(ref particles, i + 1);
+                System.Array.Resize(ref power, i + 1);
+                particle[i] = par;
+                particles[i] = new ParticleSystem.Particle[par.main.maxParticles];
+                power[i] = 1f;
+                particleObject.Add(par.gameObject);
+            }
+            return i;
         }
 
         /// <summary>

@@ -56,7 +56,8 @@ namespace UnityEngine
             public Collider a, b;
             public bool trigger;
             public int kind;
-            public Vector3 point, normal;
+            public Vector3 point, normal, rv;
+            public float j;
         }
 
         static readonly List<Collider> colliders = new List<Collider>(), live = new List<Collider>(), sorted = new List<Collider>();
@@ -75,9 +76,13 @@ namespace UnityEngine
         internal static void Remove(Rigidbody b) { bodies.Remove(b); version++; }
         internal static void Changed() { version++; }
 
+        // The project's layer collision matrix: pairs of layers that never touch (contacts and triggers).
+        static readonly bool[] ignored = new bool[32 * 32];
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignored[layer1 * 32 + layer2] = ignored[layer2 * 32 + layer1] = ignore; }
+
         internal static void HostReset()
         {
-            colliders.Clear(); live.Clear(); bodies.Clear(); touching.Clear(); next.Clear();
+            colliders.Clear(); live.Clear(); bodies.Clear(); touching.Clear(); next.Clear(); Array.Clear(ignored);
             gravity = new Vector3(0f, -9.81f, 0f);
             version++;
         }
@@ -345,7 +350,7 @@ namespace UnityEngine
                     Collider b = sorted[j];
                     if (b.mn.x > a.mx.x) break;
                     object rb = b.rb;
-                    if (ra == rb || b.mn.y > a.mx.y || a.mn.y > b.mx.y || b.mn.z > a.mx.z || a.mn.z > b.mx.z) continue;
+                    if (ra == rb || b.mn.y > a.mx.y || a.mn.y > b.mx.y || b.mn.z > a.mx.z || a.mn.z > b.mx.z || ignored[a.gameObject.layer * 32 + b.gameObject.layer]) continue;
                     if (!Overlap(a, b, out Vector3 p, out Vector3 n)) continue;
                     Collider x = a.serial < b.serial ? a : b, y = (object)x == a ? b : a;
                     long key = ((long)x.serial << 32) | (uint)y.serial;
@@ -356,12 +361,14 @@ namespace UnityEngine
                     t.normal = (object)x == a ? n : -n;
                     next[key] = t;
                     events.Add(t);
+                    if (!t.trigger) Resolve(t);
                 }
             }
             foreach (var kv in touching)
             {
                 if (next.ContainsKey(kv.Key)) continue;
                 kv.Value.kind = 2;
+                kv.Value.j = 0f;
                 events.Add(kv.Value);
             }
             var old = touching;
@@ -378,19 +385,30 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Deliver(t.a, collisionNames[kind], Hit(t.a, t.b, t.normal, t.point));
-                    Deliver(t.b, collisionNames[kind], Hit(t.b, t.a, -t.normal, t.point));
+                    Deliver(t.a, collisionNames[kind], Hit(t.a, t.b, t.normal, t.point, t.rv, t.j));
+                    Deliver(t.b, collisionNames[kind], Hit(t.b, t.a, -t.normal, t.point, -t.rv, t.j));
                 }
             }
         }
 
-        static Collision Hit(Collider self, Collider other, Vector3 n, Vector3 p)
+        // As Unity's solver at velocity level: the speed at which the pair closes along the normal is taken out of the
+        // bodies (no bounce) and reported as the impulse; the bodies are not moved apart.
+        static void Resolve(Touch t)
         {
-            Vector3 rv = Velocity(self.rb) - Velocity(other.rb);
-            float w = InverseMass(self.rb) + InverseMass(other.rb);
+            Rigidbody ra = t.a.rb, rb = t.b.rb;
+            float wa = InverseMass(ra), wb = InverseMass(rb), vn;
+            t.rv = Velocity(ra) - Velocity(rb);
+            vn = Vector3.Dot(t.rv, t.normal);
+            t.j = vn < 0f ? -vn / (wa + wb > 0f ? wa + wb : 1f) : 0f;
+            if (wa > 0f) ra.velocity += t.normal * (t.j * wa);
+            if (wb > 0f) rb.velocity -= t.normal * (t.j * wb);
+        }
+
+        static Collision Hit(Collider self, Collider other, Vector3 n, Vector3 p, Vector3 rv, float j)
+        {
             return new Collision
             {
-                other = other, body = other.rb, relativeVelocity = rv, impulse = n * (rv.magnitude * (w > 0f ? 1f / w : 1f)),
+                other = other, body = other.rb, relativeVelocity = rv, impulse = n * j,
                 contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } }
             };
         }

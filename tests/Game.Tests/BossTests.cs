@@ -1,0 +1,182 @@
+using System.Linq;
+using Example;
+using MyGame;
+using ParticleBulletSystem;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Job 29: the bosses, spawned from the "Enemy" pool as the stage spawns them; BossA, B, C and D play the steps
+    // the stage's sequence holds for them (example/Bosses.cs) from their spawn.
+    public class BossTests
+    {
+        // A new game on stage 1 without its waves; its boss spawner spawns `boss` at once (none: no boss spawner).
+        internal static gCon Stage(System.Func<Bosses, GameObject> boss = null)
+        {
+            TestGame.Menu();
+            Host.Scene("1", () =>
+            {
+                Scenes.StageScene(1);
+                var w = GameObject.Find("Waves").GetComponent<EnemySpawner>();
+                GameObject bs = w.nextObject[0];
+                w.nextObject = new GameObject[0];
+                w.gameObject.SetActive(false);
+                if (boss == null) return;
+                bs.GetComponent<EnemySpawner>().wave[0].prefab = boss(Prefabs.Get().bosses);
+                bs.SetActive(true);
+            });
+            Scenes.difficultyButtons[0].onClick.Invoke();
+            Host.Run(1.5f);
+            gCon g = gCon.inst;
+            g.playerHealth.health = g.playerHealth.healthMax = 1e6f;
+            return g;
+        }
+
+        // The pooled boss, given other steps first, then spawned where the stage spawns bosses.
+        static Transform Spawn(gCon g, GameObject prefab, string[] intro = null, string[] loop = null, string timeOut = null)
+        {
+            var s = g.enemyPool.GetPrefabPool(prefab).despawned[0].GetComponent<BossSequence>();
+            if (intro != null) { s.intro = intro; s.loop = loop; s.loops = 1; s.timeOut = timeOut; }
+            return g.enemyPool.Spawn(prefab, new Vector3(0f, 0f, 30f), Quaternion.LookRotation(Vector3.back));
+        }
+
+        static int Spawned(SpawnPool pool, GameObject prefab) { return pool.GetPrefabPool(prefab).spawned.Count; }
+
+        [Fact]
+        public void Evolve1AtTheStageEndFightsWithItsBitsThenAloneAndItsDeathEndsTheBossBattle()
+        {
+            gCon g = Stage(b => b.evolve1);
+            Prefabs p = Prefabs.Get();
+            GameObject boss = g.sc.bossSpawned.Single();
+            Assert.Equal("Evolve1", boss.name.Substring(0, 7));
+            var bits = g.enemyPool.GetPrefabPool(p.enemies.laserBit).spawned;
+            Assert.Equal(4, bits.Count);
+            Host.Run(3f);
+            Assert.True(Spawned(g.bulletPool, g.laser1) > 0);
+            var points = boss.GetComponent<Evolve1>().bitPoint;
+            Assert.All(bits, b => Assert.Contains(points, t => (t.position - b.position).magnitude < 0.5f));
+            Assert.True(boss.transform.position.z < 28f);
+
+            foreach (Transform b in bits) b.GetComponent<EnemyHealth>().Damage(1e6f);
+            var pm = ParticleManager.manager;
+            Assert.True(TestGame.RunUntil(() => pm.particle[2].particleCount + pm.particle[8].particleCount > 0, 8f));
+            Assert.True(boss.activeSelf);
+
+            long score = g.score;
+            boss.GetComponent<EnemyHealth>().Damage(1e9f);
+            Assert.False(boss.activeSelf);
+            Assert.True(g.score > score);
+            Bosses e = p.bosses;
+            Assert.Equal(new[] { 1, 1, 2, 2, 1 }, new[] { e.core, e.booster, e.armPiece, e.sciPiece, p.bossExplosion }.Select(x => Spawned(g.effectPool, x)));
+            Assert.True(TestGame.RunUntil(() => g.powerupMenu.gameObject.activeSelf, 20f));
+            Assert.Empty(Host.errors);
+        }
+
+        [Fact]
+        public void Evolve1sArmHurtsTheShipOncePerTouchAndStrikesOnlyInsideItsAttackWindow()
+        {
+            gCon g = Stage();
+            Transform boss = Spawn(g, Prefabs.Get().bosses.evolve1);
+            boss.position = new Vector3(0f, 0f, 4f);
+            var arm = boss.GetComponentInChildren<Evolve1_Arm>();
+            PlayerHealth ph = g.playerHealth;
+            ph.health = 1000f;
+            float Touch(float seconds)
+            {
+                float before = ph.health;
+                for (float t = 0f; t < seconds; t += Time.deltaTime)
+                {
+                    g.playerTr.position = arm.transform.position;
+                    Host.Frame();
+                }
+                g.playerTr.position = arm.transform.position + Vector3.back * 5f;
+                Host.Run(0.1f);
+                return (before - ph.health) * ph.defense;
+            }
+            float stay = arm.power * Time.fixedDeltaTime;
+            Assert.Equal(stay, Touch(0.3f), 3);
+            arm.Attack(1f);
+            Assert.Equal(arm.power + stay, Touch(0.3f), 3);
+            Assert.Equal(stay, Touch(0.3f), 3);
+            arm.Attack(0.2f);
+            Host.Run(0.3f);
+            Assert.Equal(stay, Touch(0.1f), 3);
+        }
+
+        [Fact]
+        public void BossAsStepsMoveItAndFireBarragesHeldInTheBulletHellCountAndItsTimeOutLeaves()
+        {
+            gCon g = Stage();
+            GameObject prefab = Prefabs.Get().bosses.bossA;
+            Transform a = Spawn(g, prefab);
+            Host.Run(3f);
+            Assert.Equal(new Vector3(0f, 0f, 12f), a.position);
+            Assert.Equal(180f, a.eulerAngles.y, 1);
+            Assert.Equal(1, g.bulletHellCount);
+            int red = ParticleManager.manager.particle[5].particleCount;
+            Assert.True(red > 1000);
+            a.GetComponent<EnemyHealth>().DoDespawn();
+            Assert.Equal(0, g.bulletHellCount);
+            Host.Run(0.5f);
+            Assert.True(ParticleManager.manager.particle[5].particleCount <= red);
+
+            a = Spawn(g, prefab, new string[0], new string[0], "TimeOut");
+            Host.Run(4.9f);
+            Assert.True(a.gameObject.activeSelf);
+            Assert.True(a.position.z > 30f);
+            Host.Run(0.2f);
+            Assert.False(a.gameObject.activeSelf);
+            Assert.Empty(g.enemies);
+            Assert.Equal(0, g.bulletHellCount);
+            Assert.Empty(Host.errors);
+        }
+
+        [Fact]
+        public void BossBRamsDownOnTheShipsSideAndItsTimeOutDriftsBehindAndDespawns()
+        {
+            gCon g = Stage();
+            g.playerTr.position = new Vector3(4f, 0f, -2f);
+            Transform b = Spawn(g, Prefabs.Get().bosses.bossB, new[] { "Start_Red" }, new[] { "Ramming1_Blue" }, "TimeOut");
+            Host.Run(2f);
+            Assert.Equal(10f, b.position.z, 2);
+            Host.Run(2.55f);
+            Assert.Equal(-6f, b.position.z, 1);
+            Assert.True(b.position.x > 3f);
+            Host.Run(3f);
+            Assert.Equal(10f, b.position.z, 1);
+            Assert.True(TestGame.RunUntil(() => !b.gameObject.activeSelf, 11f));
+            Assert.Equal(-20f, b.position.z, 1);
+            Assert.Empty(g.enemies);
+        }
+
+        [Fact]
+        public void BossCFliesInShootingGreenThenSweepsFromSideToSide()
+        {
+            gCon g = Stage();
+            Transform c = Spawn(g, Prefabs.Get().bossC);
+            Host.Run(5.1f);
+            Assert.Equal(new Vector3(30f, 0f, 20f), c.position);
+            Assert.True(ParticleManager.manager.particle[8].particleCount > 0);
+            Host.Run(3.5f);
+            Assert.Equal(-30f, c.position.x, 1);
+            Host.Run(3.5f);
+            Assert.Equal(30f, c.position.x, 1);
+        }
+
+        [Fact]
+        public void BossDComesFromBehindAndDropsMinesDriftingFlat()
+        {
+            gCon g = Stage();
+            Transform d = Spawn(g, Prefabs.Get().bosses.bossD);
+            Host.Run(3.05f);
+            Assert.Equal(new Vector3(0f, 0f, 5f), d.position);
+            Host.Run(1f);
+            var mines = g.enemyPool.GetPrefabPool(g.mine[0]).spawned;
+            Assert.InRange(mines.Count, 8, 11);
+            Assert.All(mines, m => Assert.Equal(3f, m.GetComponent<Rigidbody>().velocity.magnitude, 3));
+            Assert.All(mines, m => Assert.Equal(0f, m.GetComponent<Rigidbody>().velocity.y));
+        }
+    }
+}
