@@ -26,24 +26,23 @@ namespace Example
             Scenes.difficultyButtons[difficulty].onClick.Invoke();
             Input.SetButton("Fire1", true);
             float next = 1f, start = Time.unscaledTime;
+            gCon g = gCon.inst;
             string end = "time up";
             while (Time.unscaledTime - start < seconds)
             {
                 Input.SetAxis("Horizontal", Mathf.Sin((Time.unscaledTime - start) * 0.7f));
                 Host.Frame();
                 if (Host.quit) { end = "quit"; break; }
-                gCon g = gCon.inst;
-                if (g == null) { end = "back to the menu"; break; }
-                if (g.gameover) { end = "game over"; }
+                // Game over and game clear both end with the controller destroyed and the menu's new one loaded.
+                if (gCon.inst != g) { end = g.gameover ? "game over" : "game clear"; break; }
                 if (Time.unscaledTime - start >= next)
                 {
                     next += 1f;
                     Console.WriteLine(Line(g));
                 }
-                if (g.gameover && Host.activeScene == "0") break;
             }
             Input.SetButton("Fire1", false);
-            Console.WriteLine(end + ": " + (gCon.inst != null ? Line(gCon.inst) : "menu"));
+            Console.WriteLine(end + ": " + Line(g));
             return 0;
         }
 

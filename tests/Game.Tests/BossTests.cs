@@ -15,21 +15,13 @@ namespace Game.Tests
         // A new game on stage 1 without its waves; its boss spawner spawns `boss` at once (none: no boss spawner).
         internal static gCon Stage(System.Func<Bosses, GameObject> boss = null)
         {
-            TestGame.Menu();
-            Host.Scene("1", () =>
+            gCon g = TestGame.Quiet(0, 1, w =>
             {
-                Scenes.StageScene(1);
-                var w = GameObject.Find("Waves").GetComponent<EnemySpawner>();
-                GameObject bs = w.nextObject[0];
-                w.nextObject = new GameObject[0];
-                w.gameObject.SetActive(false);
                 if (boss == null) return;
+                GameObject bs = w.nextObject[0];
                 bs.GetComponent<EnemySpawner>().wave[0].prefab = boss(Prefabs.Get().bosses);
                 bs.SetActive(true);
             });
-            Scenes.difficultyButtons[0].onClick.Invoke();
-            Host.Run(1.5f);
-            gCon g = gCon.inst;
             g.playerHealth.health = g.playerHealth.healthMax = 1e6f;
             return g;
         }

@@ -19,17 +19,7 @@ namespace Game.Tests
         // A new game on stage 1 with its waves off; the ship hard to kill, so that what the enemies fire lands.
         static Stage1 Quiet()
         {
-            TestGame.Menu();
-            Host.Scene("1", () =>
-            {
-                Scenes.StageScene(1);
-                var w = GameObject.Find("Waves").GetComponent<EnemySpawner>();
-                w.nextObject = new GameObject[0];
-                w.gameObject.SetActive(false);
-            });
-            Scenes.difficultyButtons[0].onClick.Invoke();
-            Host.Run(1.5f);
-            g = gCon.inst;
+            g = TestGame.Quiet();
             g.playerHealth.health = g.playerHealth.healthMax = 1e6f;
             return Object.FindObjectOfType<Stage1>();
         }

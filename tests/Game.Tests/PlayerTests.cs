@@ -10,21 +10,7 @@ namespace Game.Tests
     // Jobs 12 (movement), 13 (health and damage), 14 (barrier, gauge, graze), 15 (items and pickups), 16 (weapon wheel).
     public class PlayerTests
     {
-        // Stage 1 without its waves, the ship shown (1.5 s in).
-        static gCon Calm(int dif = 1)
-        {
-            TestGame.Menu();
-            Host.Scene("1", () =>
-            {
-                Scenes.StageScene(1);
-                GameObject w = GameObject.Find("Waves");
-                w.GetComponent<EnemySpawner>().nextObject = new GameObject[0];
-                w.SetActive(false);
-            });
-            Scenes.difficultyButtons[dif].onClick.Invoke();
-            Host.Run(1.5f);
-            return gCon.inst;
-        }
+        static gCon Calm(int dif = 1) { return TestGame.Quiet(dif); }
 
         static Vector3 Ship => gCon.inst.playerTr.position;
 

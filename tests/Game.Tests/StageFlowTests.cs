@@ -12,20 +12,7 @@ namespace Game.Tests
     public class StageFlowTests
     {
         // The menu, then a new game on the example's stage scene with its waves taken out, running 1.5 s.
-        static gCon Quiet(int dif = 0, int stage = 1)
-        {
-            TestGame.Menu().firstStage = stage;
-            Host.Scene(stage.ToString(), () =>
-            {
-                Scenes.StageScene(stage);
-                GameObject w = GameObject.Find("Waves");
-                w.GetComponent<EnemySpawner>().nextObject = new GameObject[0];
-                w.SetActive(false);
-            });
-            Scenes.difficultyButtons[dif].onClick.Invoke();
-            Host.Run(1.5f);
-            return gCon.inst;
-        }
+        static gCon Quiet(int dif = 0, int stage = 1) { return TestGame.Quiet(dif, stage); }
 
         static T Inactive<T>() where T : Component
         {

@@ -32,6 +32,24 @@ namespace Game.Tests
             return gCon.inst;
         }
 
+        // Stage `stage` on `difficulty` with its waves switched off before they start, so that the boss spawner they
+        // hand on to stays off too (`waves` may change the spawner first); the ship is out 1.5 s in.
+        public static gCon Quiet(int difficulty = 0, int stage = 1, Action<EnemySpawner> waves = null)
+        {
+            Menu().firstStage = stage;
+            Host.Scene(stage.ToString(), () =>
+            {
+                Scenes.StageScene(stage);
+                var w = GameObject.Find("Waves").GetComponent<EnemySpawner>();
+                if (waves != null) waves(w);
+                w.nextObject = new GameObject[0];
+                w.gameObject.SetActive(false);
+            });
+            Scenes.difficultyButtons[difficulty].onClick.Invoke();
+            Host.Run(1.5f);
+            return gCon.inst;
+        }
+
         // Runs frames until the condition holds or the time (unscaled seconds) runs out; true if it held.
         public static bool RunUntil(Func<bool> condition, float seconds)
         {
