@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Camera, QualitySettings, Screen and Cursor (Unity engine): projection on a 1920x1080 screen, settings held.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -21,9 +22,18 @@ namespace UnityEngine
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public float aspect { get { return Screen.width / (float)Screen.height; } }
 
+        // The cameras in the world, kept as they are added and removed, as scripts read Camera.main every frame.
+        static readonly List<Camera> cameras = new List<Camera>();
+        protected internal override void OnAdd() { cameras.Add(this); }
+        protected internal override void OnRemove() { cameras.Remove(this); }
+
         public static Camera main
         {
-            get { return Host.All<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.CompareTag("MainCamera")); }
+            get
+            {
+                cameras.RemoveAll(c => c.destroyed);
+                return cameras.FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.CompareTag("MainCamera"));
+            }
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
