@@ -1,5 +1,5 @@
 // Stand-in for Chronos (time control): the Timekeeper singleton and its named global clocks.
-using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Chronos
@@ -7,6 +7,7 @@ namespace Chronos
     public class Timekeeper : MonoBehaviour
     {
         public static Timekeeper instance;
+        readonly Dictionary<string, GlobalClock> clocks = new Dictionary<string, GlobalClock>();
 
         void Awake()
         {
@@ -17,12 +18,13 @@ namespace Chronos
         {
             GlobalClock clock = gameObject.AddComponent<GlobalClock>();
             clock.key = key;
+            clocks[key] = clock;
             return clock;
         }
 
         public GlobalClock Clock(string key)
         {
-            return Host.All<GlobalClock>().First(c => c.key == key);
+            return clocks[key];
         }
 
         internal static void HostReset()

@@ -78,7 +78,7 @@ namespace UnityEngine
         {
             this.name = name;
             Host.objects.Add(this);
-            Host.Attach(this, typeof(Transform), null);
+            Host.Attach(this, typeof(Transform));
             foreach (Type t in types) AddComponent(t);
         }
         internal GameObject(string name, bool asClone)
@@ -115,7 +115,7 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (need != null && GetComponent(need) == null) AddComponent(need);
-            Component c = Host.Attach(this, type, null);
+            Component c = Host.Attach(this, type);
             Host.Call(c, "Reset");
             if (c is MonoBehaviour mb && activeInHierarchy && !Host.building) Host.Wake(mb);
             return c;

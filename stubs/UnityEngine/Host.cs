@@ -207,11 +207,6 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() { return objects.Where(g => !g.destroyed); }
 
-        internal static IEnumerable<T> All<T>() where T : Component
-        {
-            return objects.Where(g => !g.destroyed).SelectMany(g => g.components.OfType<T>()).Where(c => !c.destroyed).ToList();
-        }
-
         internal static IEnumerable<GameObject> Subtree(GameObject g)
         {
             yield return g;
@@ -242,7 +237,7 @@ namespace UnityEngine
             }
         }
 
-        internal static Component Attach(GameObject g, Type type, Component source, bool added = true)
+        internal static Component Attach(GameObject g, Type type, bool added = true)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
@@ -331,7 +326,7 @@ namespace UnityEngine
             foreach (Component c in src.components)
             {
                 if (c.destroyed) continue;
-                Component d = Attach(g, c.GetType(), c, false);
+                Component d = Attach(g, c.GetType(), false);
                 map[c] = d;
                 pairs.Add(new KeyValuePair<Component, Component>(c, d));
                 if (d is Transform dt)
