@@ -203,6 +203,7 @@ namespace MyGame
                 return;
             // Only one break per frame, so several particles landing together cost only one part.
             lastDeath = Time.frameCount;
+            gCon.inst.normalShot.Death();
             //過去の最高ランクを確認
             if (gCon.inst.highRank < gCon.inst.rank)
             {

@@ -47,6 +47,7 @@ namespace MyGame
       else
       {
         // Collection by the player bypasses the despawned flag.
+        gCon.inst.normalShot.PowerUp();
         gCon.inst.itemPool.Despawn(transform);
       }
     }

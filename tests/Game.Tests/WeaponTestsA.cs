@@ -119,10 +119,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NormalShotStagesAddGunsCapLiveBulletsAndOverflowIntoScore()
+        public void CollectedPowerUpItemsAddGunsAndOverflowIntoScoreAndAGuardBreakTakesAStageAway()
         {
             gCon g = Arm(0, Player.Barrier, Player.Barrier);
             NormalShot n = g.normalShot;
+            Stage1 s = UnityEngine.Object.FindObjectOfType<Stage1>();
             int Most()
             {
                 int most = 0;
@@ -132,20 +133,30 @@ namespace Game.Tests
                 TestGame.RunUntil(() => Live(n.prefab) == 0, 6f);
                 return most;
             }
+            // The stage drops the item ahead; the ship waits in its lane until it lands.
+            void Collect()
+            {
+                s.PowerUpItem();
+                Transform item = g.itemPool.GetPrefabPool(s.powerUpItem).spawned[0];
+                g.playerTr.position = new Vector3(item.position.x, 0f, g.playerTr.position.z);
+                Assert.True(TestGame.RunUntil(() => !item.gameObject.activeSelf, 15f));
+            }
             Assert.Equal(5, Most());
-            n.PowerUp();
+            Collect();
             Assert.Equal(10, Most());
-            n.PowerUp();
+            Collect();
             Assert.Equal(15, Most());
             long score = g.score;
-            n.PowerUp();
-            n.PowerUp();
+            Collect();
             Assert.Equal(2, n.power);
-            Assert.Equal(score + 5000 + 10000, g.score);
-            n.Death();
-            n.Death();
-            n.Death();
-            Assert.Equal(5, Most());
+            Assert.Equal(score + 5000, g.score);
+            g.playerHealth.health = 1f;
+            var hit = new ParticleSystem.EmitParams { position = g.playerTr.position + Vector3.back * 3f, velocity = Vector3.forward * 10f };
+            ParticleBulletSystem.ParticleManager.manager.particle[5].Emit(hit, 1);
+            Assert.True(TestGame.RunUntil(() => g.playerHealth.invincibility, 1f));
+            Assert.Equal(1, n.power);
+            Assert.Equal(10, Most());
+            Assert.Empty(Host.errors);
         }
 
         [Fact]
