@@ -31,7 +31,7 @@ namespace Example
             droneA = p.Enemy<DroneA>("DroneA", 40, 300, 3, 0.6f, p.explosion, d => { });
             turret = p.Enemy<MyTurret>("Turret", 100, 500, 5, 1f, p.explosion, t =>
             {
-                t.head = Child(t.gameObject, "Head", Vector3.up);
+                t.head = Child(t.gameObject, "Head", Vector3.zero);
                 t.gun = new[] { Child(t.head.gameObject, "HeadGun", Vector3.forward) };
             });
             laserBit = p.Enemy<LaserBit>("LaserBit", 30, 200, 2, 0.5f, p.explosion, b =>

@@ -52,6 +52,7 @@ namespace Example
                 p.AddComponent<RectTransform>();
                 p.AddComponent<TMPro.TextMeshPro>();
                 p.AddComponent<ScorePopup>();
+                p.AddComponent<PopupClip>();
                 scorePopup[i] = p;
             }
 
@@ -94,6 +95,20 @@ namespace Example
             T t = Add<T>(g);
             setup(t);
             return g;
+        }
+    }
+
+    // The popup's animation clip (editor data): its end event calls ScorePopup.DoDespawn `length` seconds after the spawn.
+    public class PopupClip : MonoBehaviour
+    {
+        public float length = 1f;
+
+        void OnSpawned() { StartCoroutine(Play()); }
+
+        System.Collections.IEnumerator Play()
+        {
+            yield return new WaitForSeconds(length);
+            SendMessage("DoDespawn");
         }
     }
 }

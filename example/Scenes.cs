@@ -38,8 +38,9 @@ namespace Example
             var loading = Go("Loading");
             loading.tag = "Loader";
             var l = Add<Loading>(loading);
-            GameObject menu = Go("MainMenu", g.canvas);
-            Add<MainMenu>(menu);
+            GameObject menu = Go("MainMenu", null, 5); // the scene's own menu canvas, gone when a stage loads
+            Add<Canvas>(menu);
+            var mainMenu = Add<MainMenu>(menu);
             l.mainMenu = menu;
             l.prefabs = new List<GameObject> { p.explosion, p.zakoA[0] };
             difficultyButtons = new Button[4];
@@ -53,6 +54,7 @@ namespace Example
                 difficultyButtons[i].onClick.AddListener(() => b.SendMessage("OnClick")); // the editor's SendMessage call
             }
             Add<MyButton>(difficultyButtons[0].gameObject);
+            Add<Button>(Go("Exit", menu.transform, 5)).onClick.AddListener(mainMenu.GameExit);
 
             // The debug keys (Pause among them) live on the game controller, kept across scenes.
             var debug = Add<MyDebug>(Go("Debug", g.transform));

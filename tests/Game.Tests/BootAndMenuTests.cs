@@ -44,12 +44,12 @@ namespace Game.Tests
             Assert.True(TestGame.RunUntil(() => !rt.activeSelf, 2f));
             Assert.True(Time.time >= 2f);
 
+            Menu.transform.Find("Exit").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(Host.quit);
             Menu.GetComponent<MainMenu>().GameStart();
             Host.Frame();
             Assert.Equal("1", Host.activeScene);
             Assert.Equal(1, gCon.inst.stage);
-            Menu.GetComponent<MainMenu>().GameExit();
-            Assert.True(Host.quit);
             Assert.Empty(Host.errors);
         }
 
@@ -111,6 +111,7 @@ namespace Game.Tests
                 Assert.Equal("1 / 10", g.bonusUI_scoreText.text);
                 Host.Frame();
                 Assert.Equal("1", Host.activeScene);
+                Assert.Null(Object.FindObjectOfType<MainMenu>());
                 Assert.Equal(items[d], g.item);
                 EnemySpawner waves = Object.FindObjectOfType<EnemySpawner>();
                 waves.nextObject = new GameObject[0];

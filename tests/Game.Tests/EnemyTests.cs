@@ -230,6 +230,8 @@ namespace Game.Tests
             Vector3 toShip = g.playerTr.position - head.position;
             toShip.y = 0f;
             Assert.True(Vector3.Angle(head.forward, toShip) < 10f);
+            float health = g.playerHealth.health;
+            Assert.True(TestGame.RunUntil(() => g.playerHealth.health < health, 4f));
             Assert.Empty(Host.errors);
         }
 

@@ -49,6 +49,9 @@ namespace Game.Tests
             Assert.Equal(homing + 3, Count(26));
             Host.Frame();
             Assert.Equal((score + 1700).ToString("#,0"), g.scoreUI.text);
+            Host.Run(1.1f);
+            Assert.Empty(g.uiPool.GetPrefabPool(g.scorePopup[1].gameObject).spawned);
+            Assert.Empty(g.uiPool.GetPrefabPool(g.scorePopup[16].gameObject).spawned);
             Assert.Empty(Host.errors);
         }
 

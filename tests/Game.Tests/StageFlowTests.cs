@@ -222,6 +222,10 @@ namespace Game.Tests
             Assert.True(TestGame.RunUntil(() => g.powerupMenu.gameObject.activeSelf, 2f));
             Assert.Equal(Mathf.Min(h + 30f, 100f), g.playerHealth.health, 3);
             Assert.False(g.clearPlayer.gameObject.activeSelf);
+            Input.SetButton("Fire2", true);
+            Host.Frame();
+            Input.SetButton("Fire2", false);
+            Assert.Same(g.powerupMenu.nextStageButton.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
             uint items = g.item, price = g.powerupMenu.buttonPrice[0];
             Assert.Equal("★" + price.ToString("N0"), g.powerupMenu.buttonText[0].text);
             g.powerupMenu.button[0].onClick.Invoke();
