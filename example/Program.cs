@@ -22,7 +22,8 @@ namespace Example
             UnityEngine.SceneManagement.SceneManager.LoadScene("0");
             Host.Run(0.1f);
             while (Time.unscaledTime < 30f && !Scenes.difficultyButtons[0].gameObject.activeInHierarchy) Host.Frame();
-            Console.WriteLine("menu shown at " + Time.unscaledTime.ToString("0.00") + " s; difficulty " + difficulty);
+            Console.WriteLine("menu shown at " + Time.unscaledTime.ToString("0.00") + " s; difficulty " + difficulty
+                + "; high scores " + string.Join(" | ", gCon.inst.highScoreText.Select(t => t.text)));
             Scenes.difficultyButtons[difficulty].onClick.Invoke();
             Input.SetButton("Fire1", true);
             float next = 1f, start = Time.unscaledTime;

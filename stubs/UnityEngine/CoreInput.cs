@@ -58,7 +58,18 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; set; }
+        static string dataPath;
+        // One folder per user for this game, as Unity's: created when missing, kept across runs; the host may set another.
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = dataPath ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
+                System.IO.Directory.CreateDirectory(path);
+                return path;
+            }
+            set { dataPath = value; }
+        }
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying { get { return true; } }
         public static void Quit() { Host.quit = true; }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -51,10 +50,6 @@ namespace UnityEngine
             PathologicalGames.PoolManager.HostReset();
             Chronos.Timekeeper.HostReset();
             QualitySettings.HostReset();
-            if (Application.persistentDataPath == null)
-                Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-save-" + Environment.ProcessId);
-            if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
-            Directory.CreateDirectory(Application.persistentDataPath);
         }
 
         public static void Scene(string name, Action build) { scenes[name] = build; }

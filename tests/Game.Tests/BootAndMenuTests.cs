@@ -13,7 +13,7 @@ namespace Game.Tests
         // Boots scene "0" at a quality level with a saved high-score table, up to the shown menu.
         static gCon Start(int quality = 2)
         {
-            Host.Reset();
+            TestGame.Reset();
             QualitySettings.SetQualityLevel(quality);
             ES3.Save("HighScore", new long[] { 1, 2, 12345, 4 });
             Scenes.Register();
@@ -168,7 +168,7 @@ namespace Game.Tests
             Host.Run(1.1f);
             Assert.True(g.playerGo.activeSelf);
 
-            Host.Reset();
+            TestGame.Reset();
             Scenes.Register();
             SceneManager.LoadScene("1");
             Host.Run(2 / 60f);

@@ -82,7 +82,7 @@ namespace Game.Tests
             Host.Run(0.5f);
             Assert.Equal(6, forest.Cast<Transform>().Count(t => t.name == "TreeLow(Clone)"));
 
-            Host.Reset();
+            TestGame.Reset();
             Host.Scene("Rocks", () => Scenery.Rocks(null, false));
             UnityEngine.SceneManagement.SceneManager.LoadScene("Rocks");
             Host.Run(2 / 60f);
@@ -104,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void EasySave2ConvertersWriteAndReadBack()
         {
-            Host.Reset();
+            TestGame.Reset();
             AudioClip clip = AudioClip.Create("Shot", 3, 2, 22050, false);
             clip.SetData(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0.5f, 0.6f }, 0);
             var tex = new Texture2D(2, 2) { filterMode = FilterMode.Point, anisoLevel = 3, wrapMode = TextureWrapMode.Clamp, mipMapBias = 0.5f };

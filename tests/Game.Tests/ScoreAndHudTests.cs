@@ -208,6 +208,8 @@ namespace Game.Tests
             m.DoSave();
             Assert.False(m.high);
             Assert.Equal(5000, ES3.Load<long[]>("HighScore", null)[1]);
+            m = TestGame.Menu(true); // the game started again: a new world on the same save folder
+            Assert.Equal(new[] { "0", "5,000", "0", "0" }, m.highScoreText.Select(t => t.text));
 
             var board = Build.Add<YUKA_Score>(Build.Go("Board"));
             board.highScoreText = Enumerable.Range(0, 4).Select(i => Build.Add<TextMeshPro>(Build.Go("Score" + i, board.transform))).ToArray();

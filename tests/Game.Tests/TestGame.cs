@@ -1,5 +1,6 @@
 // Test helpers: start the game the way the example does (scene "0", the menu, a difficulty button) and run frames.
 using System;
+using System.IO;
 using Example;
 using MyGame;
 using UnityEngine;
@@ -12,10 +13,21 @@ namespace Game.Tests
 {
     public static class TestGame
     {
-        // A fresh world with the example's scenes registered and scene "0" loaded up to its menu.
-        public static gCon Menu()
+        static readonly string save = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+        // A fresh world whose save folder is the tests' own, emptied: never the user's.
+        public static void Reset()
         {
             Host.Reset();
+            if (Directory.Exists(save)) Directory.Delete(save, true);
+            Application.persistentDataPath = save;
+        }
+
+        // A fresh world with the example's scenes registered and scene "0" loaded up to its menu; `keepSave` keeps
+        // the save folder as the last world left it, as a restart of the game does.
+        public static gCon Menu(bool keepSave = false)
+        {
+            if (keepSave) Host.Reset(); else Reset();
             Scenes.Register();
             SceneManager.LoadScene("0");
             Host.Run(0.1f);
