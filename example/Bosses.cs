@@ -14,6 +14,7 @@ namespace Example
     public class Bosses
     {
         public GameObject bossA, bossB, bossD, evolve1, core, booster, armPiece, sciPiece;
+        public GameObject[] byStage; // the boss that stage n's boss spawner spawns: byStage[(n - 1) % 5]
 
         // Built by Prefabs after BossC and the small enemies (Evolve1's bits are the enemies' LaserBit).
         public Bosses(Prefabs p)
@@ -58,6 +59,9 @@ namespace Example
                 e.armExplosion = armPiece;
                 e.sciExplosion = sciPiece;
             });
+            byStage = new[] { bossA, bossB, p.bossC, bossD, evolve1 };
+            // Moved by their own tweens and steps, not pushed by shots: kinematic bodies, still touched by bolts and the ship.
+            foreach (GameObject go in byStage) go.GetComponent<Rigidbody>().isKinematic = true;
         }
 
         static Transform[] Guns(GameObject g)

@@ -319,13 +319,13 @@ namespace Example
             area.transform.position = new Vector3(0f, 0f, 15f);
             var box = Add<BoxCollider>(area);
             box.isTrigger = true;
-            box.size = new Vector3(60f, 50f, 80f); // high enough for a DroneA leaving upwards (y 20)
+            box.size = new Vector3(80f, 50f, 80f); // high enough for a DroneA leaving upwards (y 20), wide enough for BossC's sweeps (x ±30)
             Add<EnemyDespawner>(area);
             if (stage == 1) Enemies.Stage1(p);
 
             GameObject boss = Go("BossSpawner");
             boss.SetActive(false);
-            EnemySpawner bs = Spawner(boss, 1, new EnemySpawner.Wave { prefab = p.bossC, count = 1, spawnPos1 = new Vector3(0f, 0f, 30f), spawnPos2 = new Vector3(0f, 0f, 30f) });
+            EnemySpawner bs = Spawner(boss, 1, new EnemySpawner.Wave { prefab = p.bosses.byStage[(stage - 1) % 5], count = 1, spawnPos1 = new Vector3(0f, 0f, 30f), spawnPos2 = new Vector3(0f, 0f, 30f) });
             bs.boss = true;
             bs.changeBGM = true;
             bs.bgm = 3;

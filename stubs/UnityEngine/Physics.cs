@@ -351,6 +351,7 @@ namespace UnityEngine
                     if (b.mn.x > a.mx.x) break;
                     object rb = b.rb;
                     if (ra == rb || b.mn.y > a.mx.y || a.mn.y > b.mx.y || b.mn.z > a.mx.z || a.mn.z > b.mx.z || ignored[a.gameObject.layer * 32 + b.gameObject.layer]) continue;
+                    if (!a.isTrigger && !b.isTrigger && InverseMass(a.rb) == 0f && InverseMass(b.rb) == 0f) continue; // contacts need a dynamic body
                     if (!Overlap(a, b, out Vector3 p, out Vector3 n)) continue;
                     Collider x = a.serial < b.serial ? a : b, y = (object)x == a ? b : a;
                     long key = ((long)x.serial << 32) | (uint)y.serial;

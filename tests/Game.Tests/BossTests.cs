@@ -8,20 +8,15 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 29: the bosses, spawned from the "Enemy" pool as the stage spawns them; BossA, B, C and D play the steps
-    // the stage's sequence holds for them (example/Bosses.cs) from their spawn.
+    // Job 29: the bosses, spawned from the "Enemy" pool as the stage spawns them (stage n meets the nth of BossA, B, C,
+    // D and Evolve1, over again from stage 6); BossA, B, C and D play the steps the stage's sequence holds for them
+    // (example/Bosses.cs) from their spawn.
     public class BossTests
     {
-        // A new game on stage 1 without its waves; its boss spawner spawns `boss` at once (none: no boss spawner).
-        internal static gCon Stage(System.Func<Bosses, GameObject> boss = null)
+        // A new game on stage 1 without its waves or boss spawner.
+        internal static gCon Stage()
         {
-            gCon g = TestGame.Quiet(0, 1, w =>
-            {
-                if (boss == null) return;
-                GameObject bs = w.nextObject[0];
-                bs.GetComponent<EnemySpawner>().wave[0].prefab = boss(Prefabs.Get().bosses);
-                bs.SetActive(true);
-            });
+            gCon g = TestGame.Quiet(0, 1);
             g.playerHealth.health = g.playerHealth.healthMax = 1e6f;
             return g;
         }
@@ -37,9 +32,12 @@ namespace Game.Tests
         static int Spawned(SpawnPool pool, GameObject prefab) { return pool.GetPrefabPool(prefab).spawned.Count; }
 
         [Fact]
-        public void Evolve1AtTheStageEndFightsWithItsBitsThenAloneAndItsDeathEndsTheBossBattle()
+        public void Evolve1MetOnStage5FightsWithItsBitsThenAloneAndTheShipsPlasmaGunShootsItDownInThePlayArea()
         {
-            gCon g = Stage(b => b.evolve1);
+            gCon g = TestGame.Quiet(0, 5, w => w.nextObject[0].SetActive(true)); // the stage's own boss spawner
+            g.playerHealth.health = g.playerHealth.healthMax = 1e6f;
+            long score = g.score;
+            Input.SetButton("Fire1", true); // the plasma gun: its bolts hit the boss, they don't push it
             Prefabs p = Prefabs.Get();
             GameObject boss = g.sc.bossSpawned.Single();
             Assert.Equal("Evolve1", boss.name.Substring(0, 7));
@@ -48,20 +46,25 @@ namespace Game.Tests
             Host.Run(3f);
             Assert.True(Spawned(g.bulletPool, g.laser1) > 0);
             var points = boss.GetComponent<Evolve1>().bitPoint;
-            Assert.All(bits, b => Assert.Contains(points, t => (t.position - b.position).magnitude < 0.5f));
+            Assert.All(bits.Where(b => b.gameObject.activeSelf), b => Assert.Contains(points, t => (t.position - b.position).magnitude < 0.5f));
             Assert.True(boss.transform.position.z < 28f);
 
-            foreach (Transform b in bits) b.GetComponent<EnemyHealth>().Damage(1e6f);
-            var pm = ParticleManager.manager;
-            Assert.True(TestGame.RunUntil(() => pm.particle[2].particleCount + pm.particle[8].particleCount > 0, 8f));
+            // The ship steered under the boss until it is shot down, in the play area.
+            Bounds area = GameObject.Find("PlayArea").GetComponent<Collider>().bounds;
+            bool Down()
+            {
+                Input.SetAxis("Horizontal", Mathf.Clamp(boss.transform.position.x - g.playerTr.position.x, -1f, 1f));
+                Assert.True(!boss.activeSelf || area.Contains(boss.transform.position));
+                return !boss.activeSelf;
+            }
+            Assert.True(TestGame.RunUntil(() => Down() || bits.All(b => !b.gameObject.activeSelf), 10f));
             Assert.True(boss.activeSelf);
-
-            long score = g.score;
-            boss.GetComponent<EnemyHealth>().Damage(1e9f);
-            Assert.False(boss.activeSelf);
+            Assert.True(TestGame.RunUntil(Down, 20f));
+            Assert.True(boss.GetComponent<EnemyHealth>().death);
             Assert.True(g.score > score);
             Bosses e = p.bosses;
             Assert.Equal(new[] { 1, 1, 2, 2, 1 }, new[] { e.core, e.booster, e.armPiece, e.sciPiece, p.bossExplosion }.Select(x => Spawned(g.effectPool, x)));
+            Input.SetButton("Fire1", false);
             Assert.True(TestGame.RunUntil(() => g.powerupMenu.gameObject.activeSelf, 20f));
             Assert.Empty(Host.errors);
         }

@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.NotEmpty(g.enemies);
             Assert.True(TestGame.RunUntil(() => g.sc.bossSpawned.Count > 0, 30f));
             Assert.False(waves.activeSelf);
-            Assert.Equal("BossC", g.sc.bossSpawned[0].name.Substring(0, 5));
+            Assert.Equal("BossA", g.sc.bossSpawned[0].name.Substring(0, 5));
             Host.Frame();
             Assert.Equal(3, g.nowBGM);
             Assert.True(g.bgm[3].gameObject.activeSelf);
