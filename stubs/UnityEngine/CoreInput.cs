@@ -59,14 +59,18 @@ namespace UnityEngine
     public static class Application
     {
         static string dataPath;
-        // One folder per user for this game, as Unity's: created when missing, kept across runs; the host may set another.
+        // One folder per user for this game, as Unity's: created when first asked for, kept across runs; the host may set
+        // another (ES3.Save creates that one).
         public static string persistentDataPath
         {
             get
             {
-                string path = dataPath ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
-                System.IO.Directory.CreateDirectory(path);
-                return path;
+                if (dataPath == null)
+                {
+                    dataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
+                    System.IO.Directory.CreateDirectory(dataPath);
+                }
+                return dataPath;
             }
             set { dataPath = value; }
         }
