@@ -60,8 +60,8 @@ namespace Example
                 e.sciExplosion = sciPiece;
             });
             byStage = new[] { bossA, bossB, p.bossC, bossD, evolve1 };
-            // Moved by their own tweens and steps, not pushed by shots: kinematic bodies, still touched by bolts and the ship.
-            foreach (GameObject go in byStage) go.GetComponent<Rigidbody>().isKinematic = true;
+            // Moved by their own tweens and steps, not pushed by shots: bodies with every axis frozen, still touched by bolts and the ship.
+            foreach (GameObject go in byStage) go.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
         }
 
         static Transform[] Guns(GameObject g)

@@ -107,7 +107,12 @@ namespace Example
             GameObject lightning = g.lightningBolt.prefab = WeaponParts.LightningBolt(g.lightningBolt.power);
             Preload(g.bulletPool, lightning, 2);
 
-            GameObject star = BulletPrefab<ShootingStarBullet>("ShootingStar", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.explosionPrefab = p.explosion; b.colorChanger = Add<ColorChanger>(b.gameObject); b.colorChanger.rend = WeaponParts.Shell(b.gameObject); });
+            // The star's shatter: the enemy explosion with a body that DoExplosion hands the star's velocity.
+            GameObject starExplosion = Prefab("ShootingStarExplosion");
+            Add<EnemyExplosion>(starExplosion);
+            starExplosion.AddComponent<Rigidbody>().useGravity = false;
+            Preload(g.effectPool, starExplosion);
+            GameObject star = BulletPrefab<ShootingStarBullet>("ShootingStar", b => { b.rb = b.GetComponent<Rigidbody>(); b.tr = b.transform; b.explosionPrefab = starExplosion; b.colorChanger = Add<ColorChanger>(b.gameObject); b.colorChanger.rend = WeaponParts.Shell(b.gameObject); });
             slots[ShootingStar].AddComponent<AudioSource>();
             g.shootingStar = Add<MyGame.ShootingStar>(slots[ShootingStar]);
             g.shootingStar.prefab = star;

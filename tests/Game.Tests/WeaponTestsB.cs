@@ -105,12 +105,28 @@ namespace Game.Tests
             Input.SetButton("Fire1", true);
             Input.SetButton("Fire2", true);
             Host.Run(0.5f);
-            Assert.InRange(Live<ShootingStarBullet>().Single().transform.localScale.x, 2.3f, 2.7f);
+            ShootingStarBullet star2 = Live<ShootingStarBullet>().Single();
+            Assert.InRange(star2.transform.localScale.x, 2.3f, 2.7f);
             Assert.InRange(g.item, 40u, 43u);
+
+            // Worn down while held, an enemy bullet destroys it: it shatters at its place with its spin and
+            // velocity, and goes back to the pool at scale 1.
+            star2.health = 1f;
+            EnemyShot(Target(8f));
+            Vector3 at = star2.transform.position, v = star2.rb.velocity, spin = star2.rb.angularVelocity;
+            Assert.True(TestGame.RunUntil(() => { if (star2.gameObject.activeSelf) { at = star2.transform.position; v = star2.rb.velocity; spin = star2.rb.angularVelocity; } return !star2.gameObject.activeSelf; }, 1f));
+            Assert.Equal(Vector3.one, star2.transform.localScale);
+            Assert.Contains(star2.transform, g.bulletPool.GetPrefabPool(g.shootingStar.prefab).despawned);
+            Rigidbody shatter = g.effectPool.GetPrefabPool(star2.explosionPrefab).spawned.Single().GetComponent<Rigidbody>();
+            Assert.Equal(at, shatter.position);
+            Assert.Equal(v, shatter.velocity);
+            Assert.True(spin.y > 1f);
+            Assert.Equal(spin, shatter.angularVelocity);
+            Assert.Empty(Host.errors);
         }
 
         [Fact]
-        public void LightningBoltSpendsItemsOnPressAndReleaseAndStrikesFromBehindTheEnemy()
+        public void LightningBoltSpendsItemsOnPressAndReleaseAndStrikesFromBehindTheEnemyOrBoss()
         {
             EnemyHealth e = Arm(Player.Lightning);
             Vector3 at = e.tr.position;
@@ -138,6 +154,23 @@ namespace Game.Tests
             Assert.Equal(4u, g.item);
             Assert.Equal(refused + 1, Refusals());
             Assert.Empty(Live<ChargeShotRay>());
+
+            // The bosses that stages 1 and 3 spawn (BossA, BossC) take power / rank from each strike too.
+            foreach (int stage in new[] { 1, 3 })
+            {
+                TestGame.Quiet(0, stage, w => w.nextObject[0].SetActive(true)); // the stage's own boss spawner
+                EnemyHealth boss = g.sc.bossSpawned.Single().GetComponent<EnemyHealth>();
+                g.nowFire2 = Player.Lightning;
+                g.weaponsParent.SetActive(false);
+                g.weaponsParent.SetActive(true);
+                Host.Run(3f);
+                g.item = 20;
+                double full = boss.health;
+                Input.SetButton("Fire2", true);
+                Assert.True(TestGame.RunUntil(() => boss.health < full, 0.3f));
+                Assert.Equal(full - g.lightningBolt.power / g.rank, boss.health, 3);
+                Input.SetButton("Fire2", false);
+            }
             Assert.Empty(Host.errors);
         }
 
