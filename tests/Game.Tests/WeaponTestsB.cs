@@ -161,8 +161,6 @@ namespace Game.Tests
                 TestGame.Quiet(0, stage, w => w.nextObject[0].SetActive(true)); // the stage's own boss spawner
                 EnemyHealth boss = g.sc.bossSpawned.Single().GetComponent<EnemyHealth>();
                 g.nowFire2 = Player.Lightning;
-                g.weaponsParent.SetActive(false);
-                g.weaponsParent.SetActive(true);
                 Host.Run(3f);
                 g.item = 20;
                 double full = boss.health;
