@@ -52,7 +52,7 @@ namespace Example
             ParticleSystem.EmissionModule em = ps.emission;
             em.SetBursts(new[] { new ParticleSystem.Burst(0f, 10), new ParticleSystem.Burst(0.5f, 20), new ParticleSystem.Burst(1f, 30) });
             ParticleSystem.SubEmittersModule sub = ps.subEmitters;
-            for (int i = 0; i < 3; i++) sub.AddSubEmitter(Add<ParticleSystem>(Go("Sub" + i, sparkle.transform)), ParticleSystemSubEmitterType.Death, ParticleSystemSubEmitterProperties.Default);
+            for (int i = 0; i < 3; i++) sub.AddSubEmitter(Add<ParticleSystem>(Go("Sub" + i, sparkle.transform)), ParticleSystemSubEmitterType.Death, ParticleSystemSubEmitterProperties.InheritNothing);
             GameObject simple = Go("SimpleSub", sparkle.transform);
             simple.SetActive(false);
             var pq = Add<ParticleQuality>(sparkle);

@@ -16,6 +16,12 @@ public sealed class ES2_RawTexture2D : ES2Type
         writer.writer.Write((byte) 6);
         
         byte[] textureData = texture.GetRawTextureData();
+        // Size, format and mip chain come first, so the reader can shape the texture for the raw
+        // bytes.
+        writer.writer.Write(texture.width);
+        writer.writer.Write(texture.height);
+        writer.writer.Write((int)texture.format);
+        writer.writer.Write(texture.mipmapCount > 1);
         // The length prefix lets the reader take exactly this many raw bytes.
         writer.writer.Write(textureData.Length);
         writer.writer.Write(textureData);
@@ -27,8 +33,7 @@ public sealed class ES2_RawTexture2D : ES2Type
 
     public override object Read(ES2Reader reader)
     {
-        // Size and format are those of the texture passed to Read. Raw bytes are loaded into it as
-        // they are.
+        // Size and format are read back from the data before the raw bytes are loaded.
         Texture2D texture = new Texture2D(0,0);
         Read(reader, texture);
         return texture;
@@ -45,6 +50,7 @@ public sealed class ES2_RawTexture2D : ES2Type
             switch (i)
             {
                 case 0:
+                    texture.Resize(reader.reader.ReadInt32(), reader.reader.ReadInt32(), (TextureFormat)reader.reader.ReadInt32(), reader.reader.ReadBoolean());
                     texture.LoadRawTextureData(reader.reader.ReadBytes(reader.reader.ReadInt32()));
                     // Apply uploads the loaded pixels to the GPU. Without it the new data is not
                     // rendered.

@@ -40,7 +40,7 @@ public class ParticleQuality : MonoBehaviour {
 				addSubEmitter.gameObject.SetActive (true); 
 			}
 			// The added system must be active to play. It spawns at each parent particle's birth.
-			sub.AddSubEmitter (addSubEmitter, ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.Default);
+			sub.AddSubEmitter (addSubEmitter, ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
 		}
 	}
 }

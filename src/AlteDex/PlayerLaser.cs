@@ -103,15 +103,16 @@ namespace AlteDex
         /// </summary>
         void Raycast()
         {
-            hitNum = -1;
             ray.direction = tr.forward;
             ray.origin = tr.position;
-            hitRb = null;
-            isHit = false;
 
 
             for (int i = 0; i < 100; i++)
             {
+                // Each pass starts clean, so a body deactivated by an earlier pass is not hit again.
+                hitNum = -1;
+                hitRb = null;
+                isHit = false;
 
                 if (Physics.SphereCast(ray, width, out hit, gCon.inst.zMax, layerMask, QueryTriggerInteraction.Ignore))
                 {

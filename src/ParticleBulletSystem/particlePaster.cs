@@ -51,10 +51,10 @@ namespace ParticleBulletSystem
             }
             // Read again after emitting so the buffer and iMax include the new particles.
             iMax = particle.GetParticles(particles);
-            for (int i = 0; i < others.Count; i++)
+            for (int i = 0; i < others.Count && i < iMax; i++)
             {
                 // Particle i follows others[i], so list order decides which particle belongs to
-                // which object.
+                // which object. Objects past the live particles wait for room.
                 particles[i].position = others[i].position;
             }
             particle.SetParticles(particles, iMax);
@@ -91,6 +91,7 @@ namespace ParticleBulletSystem
                     if (!go[i].activeSelf)
                     {
                         Remove(others[i]);
+                        i--;
                     }
                 }
                 yield return null;

@@ -51,8 +51,9 @@ namespace ParticleBulletSystem
                 {
                     others.Remove(others[i]);
                     lifeTime.Remove(lifeTime[i]);
+                    i--;
                 }
-                else
+                else if (i < iMax)
                 {
                     particles[i].position = others[i].position;
                     // Copying the countdown keeps the particle's own lifetime in step with the

@@ -9,7 +9,7 @@ namespace UnityEngine
     public enum ParticleSystemTriggerEventType { Inside, Outside, Enter, Exit }
     public enum ParticleSystemOverlapAction { Ignore, Kill, Callback }
     public enum ParticleSystemSubEmitterType { Birth, Collision, Death, Trigger, Manual }
-    public enum ParticleSystemSubEmitterProperties { InheritNothing = 0, Default = 0 }
+    public enum ParticleSystemSubEmitterProperties { InheritNothing = 0 }
 
     public class ParticleSystemRenderer : Renderer
     {

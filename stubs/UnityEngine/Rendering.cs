@@ -192,14 +192,19 @@ namespace UnityEngine
     {
         byte[] data;
 
-        public TextureFormat format { get; }
-        public int mipmapCount { get; }
+        public TextureFormat format { get; private set; }
+        public int mipmapCount { get; private set; }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+        {
+            Resize(width, height, format, mipChain);
+        }
+
+        public bool Resize(int width, int height, TextureFormat format, bool mipChain)
         {
             this.width = width;
             this.height = height;
@@ -213,6 +218,7 @@ namespace UnityEngine
             }
             int bytes = format == TextureFormat.Alpha8 ? 1 : format == TextureFormat.RGB24 ? 3 : 4;
             data = new byte[width * height * bytes];
+            return true;
         }
 
         public byte[] GetRawTextureData() { return (byte[])data.Clone(); }

@@ -124,6 +124,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0.5f, 0.6f }, data);
             Texture2D t = r.Read<Texture2D>();
             Assert.Equal(tex.GetRawTextureData(), t.GetRawTextureData());
+            Assert.Equal((2, 2, tex.format, tex.mipmapCount), (t.width, t.height, t.format, t.mipmapCount));
             Assert.Equal((FilterMode.Point, 3, TextureWrapMode.Clamp, 0.5f), (t.filterMode, t.anisoLevel, t.wrapMode, t.mipMapBias));
             GameObject g = r.Read<GameObject>();
             Assert.Equal(0.3f, g.GetComponent<AudioSource>().volume);
