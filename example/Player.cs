@@ -195,7 +195,6 @@ namespace Example
                 ws.weaponIcon[i] = Child(ws.weaponsParent.gameObject, "Icon" + i, at * Vector3.forward * 3f);
                 ws.noneIcon[i] = Child(ws.weaponsParent.gameObject, "None" + i, at * Vector3.forward * 3f);
                 ws.weaponNameCanvas[i] = Go("Name" + i, g.canvas, 5);
-                ws.level[i] = 1;
             }
             ws.canUse[PlasmaGun] = ws.canUse[Barrier] = true;
             g.nowFire1 = PlasmaGun;

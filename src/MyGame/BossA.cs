@@ -18,10 +18,10 @@ namespace MyGame
         public Transform[] guns;
 
         /// <summary>
-        /// True only while this boss holds one unit of gCon.inst.bulletHellCount. This stops the
-        /// count from being given back twice.
+        /// How many units of gCon.inst.bulletHellCount this boss holds, one per running barrage.
+        /// This stops the count from being given back twice or not at all.
         /// </summary>
-        bool isBulletHell;
+        int heldBulletHell;
 
         public void Awake()
         {
@@ -29,17 +29,17 @@ namespace MyGame
         }
 
         /// <summary>
-        /// StopAllCoroutines cancels a barrage before it reaches SubstractBulletHell. The flag is
-        /// checked here so that the count it added is still returned exactly once.
+        /// StopAllCoroutines cancels a barrage before it reaches SubstractBulletHell. The held
+        /// units are checked here so that the count they added is still returned exactly once.
         /// </summary>
         public void OnDespawned()
         {
             tr.DOKill();
             StopAllCoroutines();
-            if (isBulletHell)
+            if (heldBulletHell > 0)
             {
-                gCon.inst.bulletHellCount--;
-                isBulletHell = false;
+                gCon.inst.bulletHellCount -= heldBulletHell;
+                heldBulletHell = 0;
             }
         }
 
@@ -318,18 +318,18 @@ namespace MyGame
         }
 
         /// <summary>
-        /// Must be paired with SubstractBulletHell or cleared by OnDespawned. Calling it twice
-        /// without a subtract counts twice but clears once.
+        /// Must be paired with SubstractBulletHell or cleared by OnDespawned. Overlapping barrages
+        /// each hold their own unit.
         /// </summary>
         public void AddBulletHell()
         {
-            isBulletHell = true;
+            heldBulletHell++;
             gCon.inst.bulletHellCount++;
         }
 
         public void SubstractBulletHell()
         {
-            isBulletHell = false;
+            heldBulletHell--;
             gCon.inst.bulletHellCount--;
         }
     }

@@ -109,8 +109,8 @@ namespace MyGame
 
         public void LookTween_Forward()
         {
-            // Rotating by zero does nothing, so this leaves the facing unchanged.
-            tr.Rotate(Vector3.zero);
+            // Faces the boss forward again, whichever way it faced before.
+            tr.rotation = Quaternion.LookRotation(Vector3.forward);
         }
 
         public void LookTween_Back()

@@ -341,7 +341,7 @@ namespace MyGame
             yield return gCon.inst.WaitSeond(1);
 
             hogeVec.Set(-2.5f, 0, 1);
-            rightTarget.DOLocalMove(hogeVec, 1).SetEase(Ease.InOutSine);
+            leftTarget.DOLocalMove(hogeVec, 1).SetEase(Ease.InOutSine);
 
             StartCoroutine(HomingMoveCoroutine(3, 10, 1));
             StartCoroutine(Shot1_Right(5, 0.2f));

@@ -35,14 +35,15 @@ namespace MyGame
 
         /// <summary>
         /// Debris flies in a random direction at speed 20 and is pooled back once it passes z =
-        /// -20, checked at the wfs01 interval.
+        /// -20 or its duration ends, checked at the wfs01 interval.
         /// </summary>
         public IEnumerator Movement()
         {
             rend.SetActive(true);
             rb.velocity = Random.onUnitSphere * 20;
             rb.angularVelocity = Random.onUnitSphere * 10;
-            while (tr.position.z > -20)
+            finish = Time.time + Random.Range(durationMin, durationMax);
+            while (tr.position.z > -20 && Time.time < finish)
             {
                 yield return gCon.inst.wfs01;
             }

@@ -19,7 +19,7 @@ namespace MyGame
         {
             au.pitch = Random.Range(min, max);
             // The return to the pool is scheduled when the sound is spawned.
-            Invoke("DoDespawn", au.clip.length * au.pitch);
+            Invoke("DoDespawn", au.clip.length / au.pitch);
         }
 
         void DoDespawn()

@@ -49,8 +49,9 @@ namespace MyGame
         //衝突した時
         private void OnParticleCollision(GameObject other)
         {
-            // Finds the particle system of the hitting object; par keeps the last match, so an
-            // unmatched object reuses the previous system.
+            // Finds the particle system of the hitting object; an unmatched object finds none.
+            par = null;
+            num = -1;
             for (int i = 0; i < ParticleBulletSystem.ParticleManager.manager.particle.Length; i++)
             {
                 if (ParticleBulletSystem.ParticleManager.manager.particle[i].gameObject == other)

@@ -26,6 +26,7 @@ namespace MyGame
 		float power;
 		Vector3 nor;
 		Vector3 lastNor;
+		Vector3 lastVec;
 		float sqr;
 		float lastSqr;
 		int grazeCount;
@@ -65,14 +66,15 @@ namespace MyGame
 				pos = pars[a].position;
 				vec = pars[a].velocity;
 				sqr = vec.sqrMagnitude;
-				// Particles whose squared speed equals the previous one's reuse its direction
+				// Particles whose velocity equals the previous one's reuse its direction
 				// instead of normalizing again.
-				if(lastSqr == sqr){
+				if(lastSqr == sqr && lastVec == vec){
 					nor = lastNor;
 				}else{
 					nor = vec.normalized;
 					lastNor = nor;
 					lastSqr = sqr;
+					lastVec = vec;
 				}
 				
 				// This counts a graze only when the graze-layer hit is grazeCollider. Scoring

@@ -40,7 +40,10 @@ namespace MyGame
 				Debug.Log(p.position);
 				// The spawned object gets twice the particle's velocity plus its angular velocity.
 				ExecuteEvents.Execute<PRecieveMessage>(go, null, (recieveTarget, y) => { recieveTarget.SetVelocity(p.velocity * 2f, p.angularVelocity3D); } );
+				// The particle has become the object, so it is removed.
+				pars[a].remainingLifetime = 0f;
 			}
+			thisParticle.SetParticles(pars, length);
 		}
 	}
 	

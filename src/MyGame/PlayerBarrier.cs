@@ -51,7 +51,8 @@ namespace MyGame
                     return;
                 }
                 //バリアを出す
-                if (gCon.inst.CheckFireDown(weaponNumber))
+                // Also shown again when the gauge comes back while the button is still held.
+                if (gCon.inst.CheckFireDown(weaponNumber) || !isBarrier)
                 {
                     barrierTr.gameObject.SetActive(true);
                     barrierTr.localScale = Vector3.one;

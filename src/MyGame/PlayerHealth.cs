@@ -406,8 +406,8 @@ namespace MyGame
         //被弾時
         private void OnParticleCollision(GameObject other)
         {
-            // Unmatched objects keep the previous par, so the check below only fails before the
-            // first match.
+            // Unmatched objects find no par, so the check below fails for them.
+            par = null;
             for (int i = 0; i < ParticleBulletSystem.ParticleManager.manager.particle.Length; i++)
             {
                 if (ParticleBulletSystem.ParticleManager.manager.particle[i].gameObject == other)

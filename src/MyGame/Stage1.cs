@@ -117,18 +117,17 @@ namespace MyGame {
 		}
 		public void ZakoA (int color, int count) {
 
-			// The clamped count is never used; a wave is always 10 enemies.
 			if (count <= 0) {
 				count = 1;
 
 			}
-			StartCoroutine (ZakoACoroutine (color, 10));
+			StartCoroutine (ZakoACoroutine (color, count));
 		}
 
 		IEnumerator ZakoACoroutine (int color, int count) {
 			// One shared path is rebuilt per wave: three random waypoints, then an exit at z -20.
-			// A second wave started before the first finishes overwrites it, but each enemy gets
-			// its own copy through ToArray.
+			// The wave keeps its own copies of the point and path, since a second wave or another
+			// spawn overwrites the shared ones while this one waits; each enemy gets its own array.
 			zakoA_Path.Clear ();
 			spawnPosition.Set (Random.Range (-5, 5), 0, 36);
 			for (int i = 0; i < 3; i++) {
@@ -137,14 +136,16 @@ namespace MyGame {
 			}
 			hogeVec.Set (Random.Range (-5f, 5f), 0, -20);
 			zakoA_Path.Add (hogeVec);
+			Vector3 position = spawnPosition;
+			List<Vector3> path = new List<Vector3> (zakoA_Path);
 			for (int i = 0; i < count; i++) {
 
-				spawned = gCon.inst.enemyPool.Spawn (zakoA [color], spawnPosition, Quaternion.LookRotation (Vector3.back)).gameObject;
+				spawned = gCon.inst.enemyPool.Spawn (zakoA [color], position, Quaternion.LookRotation (Vector3.back)).gameObject;
 
 				ExecuteEvents.Execute<PathMessage> (
 				target: spawned,
 				eventData: null,
-				functor: (recieveTarget, y) => recieveTarget.SetPath (zakoA_Path.ToArray ()));
+				functor: (recieveTarget, y) => recieveTarget.SetPath (path.ToArray ()));
 				yield return gCon.inst.WaitSeond (0.1f);
 
 			}

@@ -176,6 +176,8 @@ namespace MyGame
       else
       {
         canUse[num] = true;
+        // A weapon first got here starts at level 1, as the weapons owned at the start do.
+        if (level[num] < 1) level[num] = 1;
         gCon.inst.weapons[num].SetActive(true);
         weaponNameCanvas[num].SetActive(true);
         SetIcon(num);

@@ -39,10 +39,10 @@ namespace MyGame
                 {
                     w -= Time.deltaTime * Time.timeScale;
                 }
-                // Ending early here means nextObject is never activated.
+                // Ending early here still activates nextObject.
                 if (finishNoEnemy && gCon.inst.enemies.Count < Mathf.FloorToInt(gCon.inst.rank))
                 {
-                    yield break;
+                    break;
                 }
                 yield return null;
             }

@@ -24,6 +24,7 @@ namespace MyGame
         public void OnDespawned()
         {
             StopAllCoroutines();
+            tr.DOKill();
         }
 
         IEnumerator MyCoroutine()

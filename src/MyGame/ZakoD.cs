@@ -23,6 +23,7 @@ namespace MyGame
         public void OnDespawned()
         {
             StopAllCoroutines();
+            transform.DOKill();
         }
         IEnumerator MyCoroutine()
         {

@@ -353,10 +353,8 @@ namespace MyGame
             for (int i = 0; i < 60; i++) {
                 pVecs.Add (Vector3.zero);
             }
-            // pVec is the running sum of the pVecs window; the window starts as all zeros here
-            // while pVec starts from the current velocity times 60, so the two only agree after 60
-            // physics steps have replaced every sample.
-            pVec = playerMove.rb.velocity * 60;
+            // pVec is the running sum of the pVecs window, which starts as all zeros here.
+            pVec = Vector3.zero;
             extendScore = 1000000;
             goMainMenu = false;
             QualitySettings.vSyncCount = 1;
@@ -703,7 +701,9 @@ namespace MyGame
             isPause = true;
             pauseManager.OpenPanel (pauseUI.GetComponent<Animator> ());
             Time.timeScale = 0;
-            bgm [nowBGM].Pause ();
+            if (nowBGM < bgm.Length) {
+                bgm [nowBGM].Pause ();
+            }
             MouseSetActive (true);
             pauseHighscoreText.text = highScore [difficulty].ToString ("N0");
             switch (difficulty) {
@@ -729,7 +729,9 @@ namespace MyGame
             // Resets the physics step to about 60 Hz, matching the 60-sample window used for
             // movement prediction.
             Time.fixedDeltaTime = 0.0167f;
-            bgm [nowBGM].UnPause ();
+            if (nowBGM < bgm.Length) {
+                bgm [nowBGM].UnPause ();
+            }
             pauseManager.CloseCurrent ();
             MouseSetActive (false);
         }
@@ -1314,8 +1316,8 @@ namespace MyGame
         public WaitForSeconds RandomWaitCoroutine (float min, float max)
         {
             hogeFloat = Random.Range (min, max) * 100;
-            // The index is capped at wfs.Length - 1 only when the scaled value exceeds wfs.Length.
-            if (hogeFloat > wfs.Length) {
+            // The index is capped at wfs.Length - 1 when the scaled value reaches wfs.Length.
+            if (hogeFloat >= wfs.Length) {
                 hogeFloat = wfs.Length - 1;
             }
             return wfs [(int)hogeFloat];
@@ -1325,7 +1327,7 @@ namespace MyGame
         {
             hogeFloat = Random.Range (min, max) * 100;
             hogeFloat /= rank;
-            if (hogeFloat > wfs.Length) {
+            if (hogeFloat >= wfs.Length) {
                 hogeFloat = wfs.Length - 1;
             }
             return wfs [(int)hogeFloat];

@@ -203,6 +203,11 @@ namespace Game.Tests
             Assert.True(bgm.isPlaying);
             Assert.False(Cursor.visible || g.graphicRaycaster.enabled);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            g.nowBGM = g.bgm.Length; // no track
+            Press("Pause");
+            Assert.True(Cursor.visible && g.pauseUI.activeSelf);
+            Press("Pause");
+            Assert.Equal(1f, Time.timeScale);
             g.GameExit();
             Assert.True(Host.quit);
             Assert.Empty(Host.errors);

@@ -125,6 +125,13 @@ namespace Game.Tests
             Assert.False(a.gameObject.activeSelf);
             Assert.Empty(g.enemies);
             Assert.Equal(0, g.bulletHellCount);
+
+            // Two counted barrages overlap; the boss leaves after the first ends and while the second runs.
+            a = Spawn(g, prefab, new[] { "Shot1_Red", "1", "Shot1_Blue" }, new string[0]);
+            Host.Run(5.5f);
+            Assert.Equal(1, g.bulletHellCount);
+            a.GetComponent<EnemyHealth>().DoDespawn();
+            Assert.Equal(0, g.bulletHellCount);
             Assert.Empty(Host.errors);
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using MyGame;
@@ -111,10 +112,10 @@ namespace Game.Tests
             Assert.Equal(1, Spawned(g.soundPool, g.explosionSound3));
             Assert.Contains(big, g.effectPool.GetPrefabPool(P.bossExplosion).despawned);
 
-            Transform piece = g.effectPool.Spawn(P.bosses.core, Vector3.zero, Quaternion.identity);
-            Assert.True(piece.GetComponent<Rigidbody>().velocity.magnitude > 19f);
-            Assert.True(TestGame.RunUntil(() => Gone(piece), 30f));
-            Assert.True(piece.position.z <= -20f);
+            // Pieces flung forward too are back once their duration ends.
+            Transform[] pieces = Enumerable.Range(0, 8).Select(i => g.effectPool.Spawn(P.bosses.core, Vector3.zero, Quaternion.identity)).ToArray();
+            Assert.True(pieces[0].GetComponent<Rigidbody>().velocity.magnitude > 19f);
+            Assert.True(TestGame.RunUntil(() => pieces.All(Gone), 2.2f));
             Assert.Empty(Host.errors);
         }
 
@@ -239,10 +240,14 @@ namespace Game.Tests
         public void Stage1SendsNGFsDownTheirPathsAndSpawnsWhatItNames()
         {
             Stage1 s = Quiet();
+            // A wave keeps its count and its spawn point while another spawn moves the shared one.
             s.ZakoA(2, 3);
-            Host.Run(1f);
+            s.ZakoB_Right(0, 1);
+            var starts = new Dictionary<Transform, Vector3>();
+            TestGame.RunUntil(() => { foreach (Transform t in g.enemyPool.GetPrefabPool(E.ngf[2]).spawned) if (!starts.ContainsKey(t)) starts[t] = t.position; return false; }, 1f);
             var ngf = g.enemyPool.GetPrefabPool(E.ngf[2]).spawned;
-            Assert.Equal(10, ngf.Count);
+            Assert.Equal(3, ngf.Count);
+            Assert.Single(starts.Values.Distinct());
             Assert.True(TestGame.RunUntil(() => Count(8) > 0, 5f));
             Host.Frame();
             Assert.Equal(Count(8), ParticleManager.manager.transform.Find("GreenSpark").GetComponent<ParticleSystem>().particleCount);
@@ -380,6 +385,14 @@ namespace Game.Tests
             Assert.True(Spawned(g.soundPool, g.metalHitSound) > 0);
             Host.Run(0.5f);
             Assert.Equal(health, g.playerHealth.health);
+
+            // Two particles at one speed in different directions: each is tested along its own.
+            ParticleSystem ps = g.bulletPool.Spawn(g.laser1, g.playerTr.position + Vector3.right * 10f, Quaternion.LookRotation(Vector3.right)).GetComponent<ParticleSystem>();
+            Host.Frame();
+            ps.Emit(new ParticleSystem.EmitParams { position = g.playerTr.position + new Vector3(20f, 0f, 20f), velocity = Vector3.right * 30f }, 1);
+            ps.Emit(new ParticleSystem.EmitParams { position = g.playerTr.position + Vector3.forward, velocity = Vector3.forward * 30f }, 1);
+            Host.Frame();
+            Assert.True(g.playerHealth.health < health);
             Assert.Empty(Host.errors);
         }
     }

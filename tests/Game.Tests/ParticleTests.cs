@@ -144,6 +144,21 @@ namespace Game.Tests
             Assert.Empty(timed.others);
             Host.Run(0.3f);
             Assert.Equal(0, timed.particle.particleCount);
+
+            // More objects than a system holds: the one with a particle is pinned, the other waits.
+            Transform c = At(Vector3.right), d = At(Vector3.back);
+            foreach (bool lifeTime in new[] { false, true })
+            {
+                GameObject small = Still("Small");
+                ParticleSystem.MainModule cap = small.GetComponent<ParticleSystem>().main;
+                cap.maxParticles = 1;
+                cap.startLifetime = 1f;
+                if (lifeTime) { var t = small.AddComponent<particlePaster_LifeTime>(); Host.Frame(); t.Add(c); t.Add(d); }
+                else { var p = small.AddComponent<particlePaster>(); p.Add(c); p.Add(d); }
+                Host.Frame();
+                Assert.Equal(new[] { c.position }, Live(small.GetComponent<ParticleSystem>()).Select(q => q.position));
+            }
+            Assert.Empty(Host.errors);
         }
 
         [Fact]
@@ -168,10 +183,11 @@ namespace Game.Tests
             sp.prefab = g.asteroid;
             sp.pool = "Enemy";
             pm.Emit(20, 1, far);
+            ParticleSystem.Particle p = Live(pm.particle[20])[0];
             Host.Frame();
             Transform rock = g.enemyPool.GetPrefabPool(g.asteroid).spawned.Single();
-            ParticleSystem.Particle p = Live(pm.particle[20])[0];
             Assert.Equal(p.velocity * 2f, rock.GetComponent<Rigidbody>().velocity);
+            Assert.Equal(0, pm.particle[20].particleCount);
 
             At(new Vector3(3f, 0f, 3f)).gameObject.AddComponent<FragmentParticle>();
             pm.particle[29].Clear();

@@ -203,6 +203,12 @@ namespace Game.Tests
             Assert.Equal(90f, g.playerHealth.health);
             Host.Frame();
             Assert.False(g.barrier.isBarrier);
+            // The gauge comes back while Fire2 is still held: the bubble shows again.
+            Host.Run(0.5f);
+            Assert.False(g.barrier.barrierTr.gameObject.activeSelf);
+            g.Graze(50f);
+            Host.Frame();
+            Assert.True(g.barrier.isBarrier && g.barrier.barrierTr.gameObject.activeSelf);
         }
 
         [Fact]
@@ -237,6 +243,7 @@ namespace Game.Tests
             Assert.False(crescent.gameObject.activeSelf || powerUp.gameObject.activeSelf);
             Assert.Equal(125f, g.playerHealth.health);
             Assert.True(g.weaponSelector.canUse[Player.Missiles]);
+            Assert.Equal(1, g.weaponSelector.level[Player.Missiles]);
             Assert.Equal("Got Homing Missile!!", g.cautionUI.text);
 
             Vector3 at = new Vector3(-4f, 0f, 10f);

@@ -146,7 +146,7 @@ namespace Game.Tests
             GameObject a = new GameObject("A"), b = new GameObject("B"), c = new GameObject("C");
             b.SetActive(false);
             c.SetActive(false);
-            // WaitObject hides at once and shows after its rank-scaled wait; finishNoEnemy quits showing nothing.
+            // WaitObject hides at once and shows after its rank-scaled wait; finishNoEnemy shows at once with no enemies.
             var w = Inactive<WaitObject>();
             w.rank = true;
             w.disableObject = new[] { a };
@@ -162,8 +162,8 @@ namespace Game.Tests
             w2.disableObject = new GameObject[0];
             w2.nextObject = new[] { c };
             w2.gameObject.SetActive(true);
-            Host.Run(1.5f);
-            Assert.False(c.activeSelf);
+            Host.Run(0.1f);
+            Assert.True(c.activeSelf);
 
             // SpawnerTrigger: the ship entering spawns count x rank enemies once, then it turns off.
             var st = Inactive<SpawnerTrigger>();
