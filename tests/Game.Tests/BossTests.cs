@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 29: the bosses, spawned from the "Enemy" pool as the stage spawns them (stage n meets the nth of BossA, B, C,
+    // The bosses, spawned from the "Enemy" pool as the stage spawns them (stage n meets the nth of BossA, B, C,
     // D and Evolve1, over again from stage 6); BossA, B, C and D play the steps the stage's sequence holds for them
     // (example/Bosses.cs) from their spawn.
     public class BossTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 27 and 28: enemy health and death, the small enemies, spawned from their pools in stage 1 without its waves.
+    // Enemy health and death, the small enemies, spawned from their pools in stage 1 without its waves.
     public class EnemyTests
     {
         static gCon g;

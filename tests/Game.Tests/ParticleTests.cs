@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 30: the particle bullets in the scene's indexed systems (ParticleManager), gCon's thinning and fire stop,
+    // The particle bullets in the scene's indexed systems (ParticleManager), gCon's thinning and fire stop,
     // ReceiveParticleDamage and the particle helpers, on a stage without waves.
     public class ParticleTests
     {

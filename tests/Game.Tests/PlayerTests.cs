@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 12 (movement), 13 (health and damage), 14 (barrier, gauge, graze), 15 (items and pickups), 16 (weapon wheel).
+    // Movement, health and damage, barrier, gauge and graze, items and pickups, the weapon wheel.
     public class PlayerTests
     {
         static gCon Calm(int dif = 1) { return TestGame.Quiet(dif); }

@@ -1,4 +1,4 @@
-// Jobs 6, 7, 8, 11, 31: score and combo, rank, high scores, HUD and music, sounds.
+// Score and combo, rank, high scores, HUD and music, sounds.
 using System;
 using System.Collections;
 using System.Linq;
@@ -27,7 +27,7 @@ namespace Game.Tests
             return pool == null ? 0 : pool.spawned.Count;
         }
 
-        // Job 6: enemies shot down far and then close, one right after the other.
+        // Enemies shot down far and then close, one right after the other.
         [Fact]
         public void KillsScoreByBestTierWithPopupSoundAndItems()
         {
@@ -99,7 +99,7 @@ namespace Game.Tests
             Assert.Equal(80 + 40, g.score - before);
         }
 
-        // Job 6: the plain scores, bonuses and item drops; job 11: the bonus and caution texts go away.
+        // The plain scores, bonuses and item drops; the bonus and caution texts go away.
         [Fact]
         public void PlainScoresBonusesItemDropsAndExpiringTexts()
         {
@@ -135,7 +135,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 7: rank rises with time and score, never below minRank, and drives the Root clock and the text.
+        // Rank rises with time and score, never below minRank, and drives the Root clock and the text.
         [Fact]
         public void RankRisesWithTimeAndScoreAndDrivesClockAndText()
         {
@@ -169,7 +169,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 7: gCon's cached waits, plain and rank-scaled.
+        // gCon's cached waits, plain and rank-scaled.
         [Fact]
         public void CachedWaitsRoundToHundredthsAndShortenWithRank()
         {
@@ -189,7 +189,7 @@ namespace Game.Tests
             Assert.True(done);
         }
 
-        // Job 8: a record is saved, read back on the next start and shown by the board; a lower score is not saved.
+        // A record is saved, read back on the next start and shown by the board; a lower score is not saved.
         [Fact]
         public void HigherScoreIsSavedAndShownOnTheNextMenuLowerIsNot()
         {
@@ -219,7 +219,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 8: a hundred presses of Delete on the load screen reset the table.
+        // A hundred presses of Delete on the load screen reset the table.
         [Fact]
         public void HundredDeletePressesResetTheHighScores()
         {
@@ -236,7 +236,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 11: the HUD follows health, items, the gauge, the frame rate and the clock.
+        // The HUD follows health, items, the gauge, the frame rate and the clock.
         [Fact]
         public void HudFollowsHealthItemsGaugeFrameRateAndClock()
         {
@@ -263,7 +263,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 11: the stage's music plays and cross-fades; the backdrop switches.
+        // The stage's music plays and cross-fades; the backdrop switches.
         [Fact]
         public void MusicCrossFadesAndBackdropSwitches()
         {
@@ -291,7 +291,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 31: pooled sounds go back to the pool after their clip; throttled sounds play once a frame.
+        // Pooled sounds go back to the pool after their clip; throttled sounds play once a frame.
         [Fact]
         public void SoundsReturnToThePoolAndThrottleOncePerFrame()
         {
@@ -326,7 +326,7 @@ namespace Game.Tests
             Assert.Empty(Host.errors);
         }
 
-        // Job 31: the menu's buttons play the UI sound.
+        // The menu's buttons play the UI sound.
         [Fact]
         public void MenuButtonPlaysTheUiSound()
         {

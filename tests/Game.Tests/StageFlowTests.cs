@@ -8,7 +8,7 @@ using static MyGame.EnemySpawner;
 
 namespace Game.Tests
 {
-    // Jobs 4 (waves and boss), 5 (stage clear to the next stage) and 10 (game over).
+    // Waves and boss, stage clear to the next stage, and game over.
     public class StageFlowTests
     {
         // The menu, then a new game on the example's stage scene with its waves taken out, running 1.5 s.

@@ -1,4 +1,4 @@
-// Jobs 17-21: normal shot, plasma gun, phaser, auto aim and homing missiles on the example's player.
+// Normal shot, plasma gun, phaser, auto aim and homing missiles on the example's player.
 using System;
 using Example;
 using MyGame;

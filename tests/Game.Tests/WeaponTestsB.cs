@@ -1,4 +1,4 @@
-// Jobs 22-26: shooting star, lightning bolt, laser, anti-phaser and charge ray, each from its button (Fire2, the
+// Shooting star, lightning bolt, laser, anti-phaser and charge ray, each from its button (Fire2, the
 // barrier on Fire1) through its weapon slot on the example's player to an enemy held still in front.
 using System.Linq;
 using AlteDex;
