@@ -32,8 +32,8 @@ public sealed class ES2_AudioClip : ES2Type
         AudioClip clip = null;
         string name = "";
         int lenght = 0;
-        int samples = 0;
         int channels = 0;
+        int frequency = 0;
 
         // Fields are read in written order. A count under 5 leaves the clip null, and any index
         // past 4 stops reading.
@@ -45,19 +45,17 @@ public sealed class ES2_AudioClip : ES2Type
                 case 0:
                     name = reader.reader.ReadString();
                     break;
-                // Despite the local names, these read frame count, channels and frequency, in the
-                // order AudioClip.Create takes them.
                 case 1:
                     lenght = reader.reader.ReadInt32();
                     break;
                 case 2:
-                    samples = reader.reader.ReadInt32();
-                    break;
-                case 3:
                     channels = reader.reader.ReadInt32();
                     break;
+                case 3:
+                    frequency = reader.reader.ReadInt32();
+                    break;
                 case 4:
-                    clip = AudioClip.Create(name, lenght, samples, channels, false);
+                    clip = AudioClip.Create(name, lenght, channels, frequency, false);
                     clip.SetData(reader.ReadArray<float>(new ES2_float()), 0);
                     break;
                 default:
