@@ -31,11 +31,11 @@ public class Loading : MonoBehaviour {
 		} else {
 			// Needs at least one prefab. Each prefab is instantiated one per frame and the
 			// previous one is deactivated.
-			GameObject go = Instantiate (prefabs [0], Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate (prefabs [0], Vector3.zero, Quaternion.identity);
 			for (int i = 0; i < prefabs.Count; i++) {
 				go.SetActive (false);
 
-				go = Instantiate (prefabs [i], Vector3.back * 100, Quaternion.identity) as GameObject;
+				go = Instantiate (prefabs [i], Vector3.back * 100, Quaternion.identity);
 				go.transform.parent = transform;
 
 				yield return null;

@@ -79,7 +79,7 @@ namespace MyGame
 				
 				// This counts a graze only when the graze-layer hit is grazeCollider. Scoring
 				// waits until after the loop.
-				if(Physics.Linecast(pos - nor*lengthScale, pos, out hit, (int)gCon.inst.grazeLayer)){
+				if(Physics.Linecast(pos - nor*lengthScale, pos, out hit, gCon.inst.grazeLayer)){
 					if(hit.collider == grazeCollider){
 						ParticleManager.manager.Emit(28, 10, pos);
 						grazeCount++;

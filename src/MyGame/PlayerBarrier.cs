@@ -98,7 +98,7 @@ namespace MyGame
             if (!isBarrier)
                 return false;
             //ダメージはバリアの強さで割る
-            damage /= (float)level;
+            damage /= level;
 
             if (gCon.inst.isDoubleFire())
             {

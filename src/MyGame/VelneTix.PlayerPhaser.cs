@@ -58,7 +58,7 @@ namespace MyGame
         figureSize = 31;
         rows = 9;
         // The middle bullet is skipped, leaving a gap on the centre line: 9 rows gives index 4.
-        noShot = (int)rows / 2;
+        noShot = rows / 2;
       }
 
     }
