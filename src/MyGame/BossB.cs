@@ -58,9 +58,7 @@ namespace MyGame
 
         public void MoveToPlayerX(float duration, float z)
         {
-            Transform player = gCon.inst.playerTr;
-            Vector3 target = new Vector3(player.position.x, 0, z);
-            tr.DOMove(target, duration / gCon.inst.rank)
+            tr.DOMove(new Vector3(gCon.inst.playerTr.position.x, 0, z), duration / gCon.inst.rank)
                 .SetEase(Ease.InOutSine);
         }
 
@@ -138,10 +136,8 @@ namespace MyGame
         /// </summary>
         private void HomingX(float speed)
         {
-            Transform player = gCon.inst.playerTr;
-            Vector3 pos = new Vector3(Mathf.Lerp(tr.position.x, player.position.x,
+            tr.position = new Vector3(Mathf.Lerp(tr.position.x, gCon.inst.playerTr.position.x,
                Time.deltaTime * speed), 0, tr.position.z);
-            tr.position = pos;
         }
 
         /// <summary>

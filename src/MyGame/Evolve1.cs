@@ -506,8 +506,7 @@ namespace MyGame
 
         public void HomingX(float speed)
         {
-            Transform target = gCon.inst.playerTr;
-            tr.position = new Vector3(Mathf.Lerp(tr.position.x, target.position.x, Time.deltaTime * speed), 0, tr.position.z);
+            tr.position = new Vector3(Mathf.Lerp(tr.position.x, gCon.inst.playerTr.position.x, Time.deltaTime * speed), 0, tr.position.z);
         }
 
         void HomingMove(float speed ,float z)

@@ -123,8 +123,7 @@ namespace MyGame
           targetRb = gCon.inst.enemies[num].GetComponent<Rigidbody>();
         else
         {
-          var tmpNum = Random.Range(0, gCon.inst.enemies.Count);
-          targetRb = gCon.inst.enemies[tmpNum].GetComponent<Rigidbody>();
+          targetRb = gCon.inst.enemies[Random.Range(0, gCon.inst.enemies.Count)].GetComponent<Rigidbody>();
         }
       }
       else
